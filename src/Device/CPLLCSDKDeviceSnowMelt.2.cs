@@ -1,0 +1,22 @@
+namespace SOLNOTEC.SDK.Device;
+
+#nullable disable
+
+using SOLNOTEC.BaseClass;
+using SOLNOTEC.SDK.Extension;
+using global::System.Linq;
+using global::System.Threading.Tasks;
+
+/// <summary>Device Driver SDK Parent SnowMelt</summary>
+public partial class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
+{
+    public IEnumerable<CPLLCSDKExtensionUIButton> ui_buttons
+    {
+        get
+        {
+            // Always yields exactly two items, control then heatmat, even if either is null.
+            yield return control;
+            yield return heatmat;
+        }
+    }
+}

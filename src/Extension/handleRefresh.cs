@@ -1,0 +1,4 @@
+namespace SOLNOTEC.SDK.Extension;
+
+/// <summary>Refresh Handle Method</summary>
+public delegate void handleRefresh();

@@ -1,0 +1,4 @@
+namespace SOLNOTEC.SDK.Extension;
+
+/// <summary>Stop Handle Method</summary>
+public delegate void handleStop();

@@ -1,0 +1,4 @@
+namespace SOLNOTEC.SDK.Extension;
+
+/// <summary>Trigger Handle Method</summary>
+public delegate void handleTrigger();
