@@ -249,11 +249,12 @@ namespace SOLNOTEC.SDK.Device {
             owner.Actions[name].Create();
 
             // The handler closes over v, so the 250 ms repeat resends the speeds of the Start
-            // call. A missing speed is sent as 0. Any command other than Start or Stop sends
-            // setMoveStop.
+            // call. A single-axis speed is sent on both axes, and a missing speed as 0. Any command
+            // other than Start or Stop sends setMoveStop.
             owner.Actions[name].onExecuted += (a, v) => {
 
                 var command = SOLNOTECAction.getString(v, "command");
+                var speed = SOLNOTECAction.getDoubleNull(v, "speed");
 
                 switch (command) {
                     case "Start":
@@ -262,19 +263,19 @@ namespace SOLNOTEC.SDK.Device {
                         timerRepeat?.Dispose();
                         // Stepping devices get a single setStep and no repeat timer.
                         if (device.hasStep) {
-                            device.setStep(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0);
+                            device.setStep(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? speed ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? speed ?? 0);
                             break;
                         }
-                        device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0);
+                        device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? speed ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? speed ?? 0);
                         timerRepeat = new SOLNOTECTimer(
                             () => {
-                                device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0);
+                                device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? speed ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? speed ?? 0);
                             },
-                            250, false, true);
+                            250, true, true);
                         break;
                     case "Stop":
                         timerRepeat?.Dispose();
-                        device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0);
+                        device.setMove(move, SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? speed ?? 0, SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? speed ?? 0);
                         break;
                     default:
                         device.setMoveStop(move);

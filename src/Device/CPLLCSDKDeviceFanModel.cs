@@ -476,8 +476,8 @@ namespace SOLNOTEC.SDK.Device
                 onException?.Invoke(string.Format("{0}: Device {1} Issue Handling Action", GetType().Name, _device.Name), ex);
             }
         }
-        private void handleActionReverseOn(string action, IDictionary<string, DriverEntityValue> parameters) => handleActionReverse(false);
-        private void handleActionReverseOff(string action, IDictionary<string, DriverEntityValue> parameters) => handleActionReverse(true);
+        private void handleActionReverseOn(string action, IDictionary<string, DriverEntityValue> parameters) => handleActionReverse(true);
+        private void handleActionReverseOff(string action, IDictionary<string, DriverEntityValue> parameters) => handleActionReverse(false);
         private void HandleSetPreset(string action, IDictionary<string, DriverEntityValue> parameters)
         {
             try

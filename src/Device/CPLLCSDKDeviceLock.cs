@@ -51,8 +51,8 @@ namespace SOLNOTEC.SDK.Device
         #region Functions
         private void queueSync() {
             onConsole?.Invoke($"[{tag}] [{Device.Name}] Queueing Status syncronization (Ticks: {250}).");
-            // The flag is set before the timer starts so the next status sync reports the "after
-            // beaming" variant of the lock event, even when the lock state did not change.
+            // The flag is set before the timer starts so the next status sync reports the "remotely"
+            // variant of the lock event, even when the lock state did not change.
             wasBeaming = true;
             // Disposing the pending timer first means rapid repeated commands restart the 250-tick
             // wait, so only one delayed Update runs after the last command.
@@ -71,11 +71,11 @@ namespace SOLNOTEC.SDK.Device
             // always reports.
             if (!didBeaming && b == lastLocked) { return; }
             lastLocked = b;
-            // Example: with b=true and didBeaming=true the event is LockedAfterBeaming; with
+            // Example: with b=true and didBeaming=true the event is LockedRemotely; with
             // b=false and didBeaming=false it is Unlocked.
             var i = (b) ? 
-                (didBeaming) ? LockEventType.LockedAfterBeaming : LockEventType.Locked :
-                (didBeaming) ? LockEventType.UnlockedAfterBeaming : LockEventType.Unlocked;
+                (didBeaming) ? LockEventType.LockedRemotely : LockEventType.Locked :
+                (didBeaming) ? LockEventType.UnlockedRemotely : LockEventType.Unlocked;
             Owner.Properties[P.LockEvent].Value = new LockEvent(i);
         }
         private bool canManipulate() {
@@ -303,7 +303,7 @@ namespace SOLNOTEC.SDK.Device
             // Without a license nothing is published, and Manipulation keeps its last value.
             if (!Owner.isLicensed) { return; }
             try {
-                // Manipulation follows availability, so commands fail with ConditionIsNotMet while
+                // Manipulation follows availability, so commands fail with Other while
                 // the device is unavailable.
                 Owner.Properties[P.Manipulation].Value = Device.isAvailable;
                 if (!Device.isAvailable) { return; }
@@ -341,16 +341,16 @@ namespace SOLNOTEC.SDK.Device
             onConsole?.Invoke("[" + Device.Name + "] Action 'lock' called.");
             // The return code is set before the check so the controller always gets a result,
             // whether or not the command runs.
-            Owner.Actions[A.lockState].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.lockState].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.setLock();
-            // The delayed sync lets the device finish before the new state and its "after beaming"
+            // The delayed sync lets the device finish before the new state and its "remotely"
             // event are reported.
             queueSync();
         }
         private void unlockAction(string s, IDictionary<string, DriverEntityValue> f) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'unlock' called.");
-            Owner.Actions[A.unlockState].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.unlockState].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.setUnlock();
             queueSync();
@@ -358,7 +358,7 @@ namespace SOLNOTEC.SDK.Device
         private void autoLockAction(string s, IDictionary<string, DriverEntityValue> f) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'autoLock' called.");
             bool on = SOLNOTECAction.getBool(f, D.on);
-            Owner.Actions[A.AutoLockEnabled].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.AutoLockEnabled].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.autoLockEnabled = on;
             // The cached value is updated before the device call, so the following syncDevice
@@ -371,7 +371,7 @@ namespace SOLNOTEC.SDK.Device
             // The request is clamped to the device range before the permission check; a rejected
             // request changes nothing.
             long delay = clamp(SOLNOTECAction.getLong(f, D.delay), Device.autoLockDelay);
-            Owner.Actions[A.AutoLockDelay].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.AutoLockDelay].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.autoLockDelay.value = delay;
             Device.setAutoLockDelay(delay);
@@ -380,7 +380,7 @@ namespace SOLNOTEC.SDK.Device
         private void privacyModeAction(string s, IDictionary<string, DriverEntityValue> f) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'privacyMode' called.");
             bool on = SOLNOTECAction.getBool(f, D.on);
-            Owner.Actions[A.PrivacyModeEnabled].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.PrivacyModeEnabled].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.privacyModeEnabled = on;
             Device.setPrivacyMode(on);
@@ -389,7 +389,7 @@ namespace SOLNOTEC.SDK.Device
         private void wrongPinCodeLimitAction(string s, IDictionary<string, DriverEntityValue> f) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'pinCodesEnabled' called.");
             var attempts = clamp(SOLNOTECAction.getLong(f, D.attempts), Device.wrongPinCodeLimit);
-            Owner.Actions[A.WrongPinCodeLimit].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.WrongPinCodeLimit].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.wrongPinCodeLimit.value = attempts;
             Device.setWrongPinCodeLimit(attempts);
@@ -398,7 +398,7 @@ namespace SOLNOTEC.SDK.Device
         private void volumeAction(string s, IDictionary<string, DriverEntityValue> f) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'volume' called.");
             long volume = clamp(SOLNOTECAction.getLong(f, D.volume), Device.volume);
-            Owner.Actions[A.BeepVolume].returnedValue = (canManipulate() ? LockErrorCode.Successful : LockErrorCode.ConditionIsNotMet);
+            Owner.Actions[A.BeepVolume].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.volume.value = volume;
             Device.setVolume(volume);
