@@ -77,6 +77,18 @@ public class CPLLCIO : DriverEntity, ICPLLCOwner
         pollTimer = new SOLNOTECTimer(() => onPoll?.Invoke(), Math.Max(1, seconds), true, false);
     }
 
+    /// <summary>Creates the screen properties: the main screen's markup and its enable/disable form.</summary>
+    public void establishPropertiesUI()
+    {
+        foreach (var name in new[] { "uiMainScreen", "uiEnableDisable" }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
+    }
+
+    /// <summary>Creates the properties of the device's tile: icon, title and mode lines.</summary>
+    public void establishPropertiesMain()
+    {
+        foreach (var name in new[] { "uiIcon", "uiTitle", "uiMainModeDisplay", "uiModeMenuDisplay" }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
+    }
+
     public void stopPolling()
     {
         pollTimer?.Dispose();

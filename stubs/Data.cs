@@ -2,35 +2,16 @@
 namespace Crestron.DeviceDrivers.EntityModel.Data
 {
     /// <summary>One value handed to an action by the host.</summary>
-    public sealed class DriverEntityValue
-    {
-        public DriverEntityValue(object value) { Value = value; }
-        public object Value { get; }
-    }
+    public sealed record DriverEntityValue(object Value);
 
     /// <summary>An absolute range with a step.</summary>
-    public sealed class DriverEntityValueRange
-    {
-        public DriverEntityValueRange(double min, double max, double step) { Min = min; Max = max; Step = step; }
-        public double Min { get; }
-        public double Max { get; }
-        public double Step { get; }
-    }
+    public sealed record DriverEntityValueRange(double Min, double Max, double Step);
 
     /// <summary>A step given as a fraction of a 0..1 range.</summary>
-    public sealed class DriverEntityValueRelativeRange
-    {
-        public DriverEntityValueRelativeRange(double? step) { Step = step; }
-        public double? Step { get; }
-    }
+    public sealed record DriverEntityValueRelativeRange(double? Step);
 
     /// <summary>One value the host may offer, with its label.</summary>
-    public sealed class DriverEntityAvailableValue
-    {
-        public DriverEntityAvailableValue(object value, string label) { Value = value; Label = label; }
-        public object Value { get; }
-        public string Label { get; }
-    }
+    public sealed record DriverEntityAvailableValue(object Value, string Label);
 }
 
 // The drivers name these namespaces in their usings but call nothing in them; a namespace is

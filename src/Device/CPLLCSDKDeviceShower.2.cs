@@ -14,12 +14,12 @@ public partial class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension,
     {
         get
         {
-            // poweronoff and power are yielded without null checks, then onValues, which must not
-            // be null.
-            yield return poweronoff;
-            yield return power;
+            // on and off are yielded without null checks, then QuickButtons, which must not be
+            // null.
+            yield return on;
+            yield return off;
 
-            foreach (CPLLCSDKExtensionUIButton item in this.onValues)
+            foreach (CPLLCSDKExtensionUIButton item in this.QuickButtons)
             {
                 yield return item;
             }

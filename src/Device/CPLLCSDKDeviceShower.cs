@@ -8,7 +8,7 @@ using UIX = SOLNOTEC.SDK.Extension.CPLLCSDKUIX;
 
 namespace SOLNOTEC.SDK.Device
 {
-    public class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
+    public partial class CPLLCSDKDeviceShower : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
     {
 
         /// <summary>

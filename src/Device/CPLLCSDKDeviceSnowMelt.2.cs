@@ -14,9 +14,9 @@ public partial class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtensio
     {
         get
         {
-            // Always yields exactly two items, control then heatmat, even if either is null.
-            yield return control;
-            yield return heatmat;
+            // Always yields exactly two items, _buttonUpdateMelt then _buttonResetMelt, even if either is null.
+            yield return _buttonUpdateMelt;
+            yield return _buttonResetMelt;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace SOLNOTEC.SDK.Device
     /// attributes, properties, actions and events, and keeps the displays in step with the device
     /// state.
     /// </summary>
-    public class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
+    public partial class CPLLCSDKDeviceSnowMelt : ICPLLCDevice, ICPLLCDeviceExtension, IDisposable
     {
         /// <summary>
         /// Console output is passed on only while the owner reports testing; with no owner it still

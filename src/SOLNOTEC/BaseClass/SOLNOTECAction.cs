@@ -23,6 +23,8 @@ public class SOLNOTECAction
 
     public ICPLLCOwner Owner { get; }
     public string Name { get; }
+    /// <summary>Set for actions offered to the host's sequences.</summary>
+    public string Label { get; set; }
     public List<Parameter> Parameters { get; } = new List<Parameter>();
     public Type ReturnType { get; private set; }
     public bool isCreated { get; private set; }

@@ -1,0 +1,48 @@
+namespace SOLNOTEC.SDK.Extension;
+
+/// <summary>
+/// The switch that enables or disables the driver's screen: a toggle switch whose state starts
+/// from a configuration item and is the owner's isEnabled.
+/// </summary>
+public class CPLLCSDKExtensionUIEnableDisable : CPLLCSDKExtensionUIBase
+{
+    private readonly CPLLCSDKExtensionUIToggleSwitch toggle;
+
+    public CPLLCSDKExtensionUIEnableDisable(ICPLLCOwner owner, string item, int id)
+    {
+        azw(owner);
+        azw(owner?.Settings);
+        azw(item);
+        azw(id);
+        Prefix = "enableDisable";
+        hasVisible = false;
+        hasEnable = false;
+        toggle = new CPLLCSDKExtensionUIToggleSwitch(owner, item, id, "Enabled", "Disabled") { hasSequence = false, hasSave = false };
+        toggle.onValueChanged = setState;
+    }
+
+    public Action<bool> onValueChanged { get; set; }
+
+    public bool State { get; private set; } = true;
+
+    public override IEnumerable<CPLLCSDKExtensionUIBase> ChildElements { get { yield return toggle; } }
+
+    public override void establishAttributes() => azw().nd.addBool(Id, friendlyName(cmu(), "Enabled"), "The screen starts enabled", State);
+
+    public override void retrieveAttributes() => setState(azw().nd.getBool(Id));
+
+    public override void initializeUI()
+    {
+        toggle.initializeUI(friendlyName(cmu(), "Enabled"));
+        toggle.setValue(State);
+    }
+
+    private void setState(bool state)
+    {
+        onConsole?.Invoke($"{Id} state {state} (was {State}).");
+        State = state;
+        azw().Base.isEnabled = state;
+        toggle.setValue(state);
+        onValueChanged?.Invoke(state);
+    }
+}
