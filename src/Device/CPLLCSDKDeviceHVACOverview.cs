@@ -24,6 +24,8 @@ namespace SOLNOTEC.SDK.Device
 
 		public System.Action<string, System.Exception> onException;
 
+		public System.Action<bool> onStateChanged;
+
 		#region Owner
 		/// <summary>
 		/// Owner paramater used throughout driver

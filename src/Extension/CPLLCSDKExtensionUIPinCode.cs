@@ -100,6 +100,7 @@ public class CPLLCSDKExtensionUIPinCode : CPLLCSDKExtensionUIBase
     /// <summary>Restarts the timer while unlocked, so activity keeps the screen open.</summary>
     public void timerExtend()
     {
+        onConsole?.Invoke($"{Id} timer extended, locked={isLocked}.");
         if (hasPinCode && !isLocked) { setLocked(false); }
     }
 
