@@ -39,6 +39,10 @@ internal sealed class Host
     public void Apply(params (string Key, object Value)[] values) =>
         Owner.Configuration.ApplyConfigurationItemValues(values.ToDictionary(v => v.Key, v => v.Value));
 
+    /// <summary>Makes a timer of the SDK's run out now, instead of after its minutes.</summary>
+    public static void Expire(SOLNOTEC.Support.SOLNOTECTimer timer) =>
+        ((Timer)typeof(SOLNOTEC.Support.SOLNOTECTimer).GetField("timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(timer)).Change(0, Timeout.Infinite);
+
     public static bool WaitFor(Func<bool> condition, int milliseconds = 3000)
     {
         var end = DateTime.UtcNow.AddMilliseconds(milliseconds);

@@ -44,6 +44,21 @@ public class ShowerTests
     }
 
     [Fact]
+    public void PinUnlocksOnlyWithTheRightPinAndLocksAgainWhenItsTimerRunsOut()
+    {
+        var (host, _, _, adapter) = linked();
+        host.Apply(("pinCode20Pin", "1234"));
+        host.Run("pinCode20Unlock", ("pin", "0000"));
+        Assert.Equal(true, host["pinCode20Locked"]);
+        host.Run("pinCode20Unlock", ("pin", "1234"));
+        Assert.Equal(false, host["pinCode20Locked"]);
+
+        var pinCode = (CPLLCSDKExtensionUIPinCode)typeof(CPLLCSDKDeviceShower).GetField("_pinCode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(adapter);
+        Host.Expire((SOLNOTEC.Support.SOLNOTECTimer)typeof(CPLLCSDKExtensionUIPinCode).GetField("timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pinCode));
+        Assert.True(Host.WaitFor(() => Equals(host["pinCode20Locked"], true)));
+    }
+
+    [Fact]
     public void UpdatePublishesDisplayGaugeSliderAndButtons()
     {
         var (host, device, _, adapter) = linked();
