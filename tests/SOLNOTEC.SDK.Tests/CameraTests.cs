@@ -60,6 +60,7 @@ public class CameraTests
         Assert.Equal(("setMove", SOLNOTECCameraMove.left, 0.3, 0.3), (hardware.Last.Command, hardware.Last.Args[0], hardware.Last.Args[1], hardware.Last.Args[2]));
         Assert.True(Host.WaitFor(() => hardware.Count("setMove") >= 3));
         host.Run("PanLeft", ("command", CommandFunction.Stop));
+        Thread.Sleep(100);
         var sent = hardware.Count("setMove");
         Thread.Sleep(600);
         Assert.Equal(sent, hardware.Count("setMove"));

@@ -46,6 +46,22 @@ public class LockTests
     }
 
     [Fact]
+    public void AppliedTestingPromptTurnsConsoleOutputOnBeforeTheDriverRuns()
+    {
+        var host = new Host();
+        var console = new List<string>();
+        var adapter = new CPLLCSDKDeviceLock(host.Owner, new SOLNOTECLockDevice { Name = "Back" }) { onConsole = console.Add };
+        var testing = false;
+        adapter.establishAttributes(values => testing = host.Owner.isTesting);
+        Assert.Equal(new[] { "Lock Settings", CPLLCID.TESTING }, host.Owner.Configuration.Items);
+        Assert.Empty(console);
+        host.Apply((CPLLCID.TESTING, true));
+        adapter.Dispose();
+        Assert.True(testing);
+        Assert.Single(console);
+    }
+
+    [Fact]
     public void PeriodicUpdateRepeatsNoLockEvent()
     {
         var (host, _, _, adapter) = linked();
