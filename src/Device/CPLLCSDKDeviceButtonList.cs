@@ -63,7 +63,5 @@ public class CPLLCSDKDeviceButtonList : ICPLLCDevice, IDisposable
     /// <summary>The buttons are enabled only while licensed.</summary>
     public void licenseStateChanged(bool state) => _list.updateUI(true, state);
 
-    public string createUI(int indent = 12) => _list.createUI(indent);
-
     public void Dispose() => _list.Dispose();
 }

@@ -89,8 +89,6 @@ public partial class CPLLCSDKDeviceMount
         foreach (var control in controls) { control.updateUI(true, state); }
     }
 
-    public string createUI(int indent = 12) => string.Concat(controls.Select(control => control.createUI(indent)));
-
     public void Dispose()
     {
         foreach (var control in controls) { control.Dispose(); }

@@ -47,8 +47,6 @@ public class CPLLCSDKExtensionUIHVAC : CPLLCSDKExtensionUIBase
     /// <summary>Runs with true when the mode changes from off, with false when it changes to off.</summary>
     public Action<bool> onStateChanged { get; set; }
 
-    public string Mode => mode;
-
     public override IEnumerable<CPLLCSDKExtensionUIBase> ChildElements => buttons.Prepend<CPLLCSDKExtensionUIBase>(display);
 
     public override void Link(bool isTesting = false)

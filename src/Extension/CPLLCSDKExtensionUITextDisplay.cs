@@ -18,8 +18,6 @@ public class CPLLCSDKExtensionUITextDisplay : CPLLCSDKExtensionUIBase
         this.rows = rows;
     }
 
-    public IReadOnlyList<string> Texts => texts;
-
     protected string prText(int index) => Id + "Text" + (index + 1);
 
     public override void establishProperties()

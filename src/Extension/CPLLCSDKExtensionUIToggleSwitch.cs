@@ -27,8 +27,6 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
     /// <summary>The page a press on the label opens; null for none.</summary>
     public string Navigation { get; set; }
 
-    public bool Value => value;
-
     protected string prLabel => Id + "Label";
     protected string prValue => Id + "Value";
     protected string prText => Id + "Text";

@@ -82,7 +82,7 @@ public class HVACOverviewTests
         hvac.Link();
         host.Run("button1012Press");
         Assert.Equal(("setMode", "cool"), (hardware.Last.Command, hardware.Last.Args[0]));
-        Assert.Equal("off", hvac.Mode);
+        Assert.StartsWith("Off", hvac.getLabel());
 
         hvac.updateDeviceValues();
         device.mode = "cool";
