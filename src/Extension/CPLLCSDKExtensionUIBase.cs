@@ -20,6 +20,18 @@ public abstract class CPLLCSDKExtensionUIBase : ICPLLCExtension
     private int count;
     private Action<string> console;
 
+    protected CPLLCSDKExtensionUIBase()
+    {
+    }
+
+    protected CPLLCSDKExtensionUIBase(ICPLLCOwner owner, CPLLCSDKDeviceSettings settings, string type, int id)
+    {
+        azw(owner);
+        azw(settings);
+        azw(type);
+        azw(id);
+    }
+
     // owner, settings, type and id, set once by the constructor
     protected void azw(ICPLLCOwner value) => owner = value;
     protected void azw(CPLLCSDKDeviceSettings value) => settings = value;

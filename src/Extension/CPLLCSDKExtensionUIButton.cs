@@ -3,12 +3,8 @@ namespace SOLNOTEC.SDK.Extension;
 /// <summary>A button: text and icon, a press action (offered to sequences) and a pressed event.</summary>
 public class CPLLCSDKExtensionUIButton : CPLLCSDKExtensionUIBase
 {
-    public CPLLCSDKExtensionUIButton(ICPLLCOwner owner, string item, int id, CPLLCSDKUIXButton button)
+    public CPLLCSDKExtensionUIButton(ICPLLCOwner owner, string item, int id, CPLLCSDKUIXButton button) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "button";
         Value = button;
     }

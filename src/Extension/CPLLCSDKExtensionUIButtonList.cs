@@ -7,12 +7,8 @@ public class CPLLCSDKExtensionUIButtonList : CPLLCSDKExtensionUIBase
     private readonly List<string> names = new List<string>();
     private bool enabled = true;
 
-    public CPLLCSDKExtensionUIButtonList(ICPLLCOwner owner, string type, int id, string item, int number)
+    public CPLLCSDKExtensionUIButtonList(ICPLLCOwner owner, string type, int id, string item, int number) : base(owner, owner?.Settings, type, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(type);
-        azw(id);
         azx(Math.Max(0, number));
         Prefix = "buttonList";
         Item = item;

@@ -8,12 +8,8 @@ public class CPLLCSDKExtensionUIEnableDisable : CPLLCSDKExtensionUIBase
 {
     private readonly CPLLCSDKExtensionUIToggleSwitch toggle;
 
-    public CPLLCSDKExtensionUIEnableDisable(ICPLLCOwner owner, string item, int id)
+    public CPLLCSDKExtensionUIEnableDisable(ICPLLCOwner owner, string item, int id) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "enableDisable";
         hasVisible = false;
         hasEnable = false;

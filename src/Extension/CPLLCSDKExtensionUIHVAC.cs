@@ -19,12 +19,8 @@ public class CPLLCSDKExtensionUIHVAC : CPLLCSDKExtensionUIBase
     private double temperature;
 
     /// <param name="useFahrenheit">The device reports temperatures in Fahrenheit.</param>
-    public CPLLCSDKExtensionUIHVAC(ICPLLCOwner owner, CPLLCHVACDevice device, CPLLCSDKDeviceSettings settings, int id, bool useFahrenheit)
+    public CPLLCSDKExtensionUIHVAC(ICPLLCOwner owner, CPLLCHVACDevice device, CPLLCSDKDeviceSettings settings, int id, bool useFahrenheit) : base(owner, settings, settings?.coverType, id)
     {
-        azw(owner);
-        azw(settings);
-        azw(settings?.coverType);
-        azw(id);
         Prefix = "hvac";
         this.device = device;
         this.useFahrenheit = useFahrenheit;

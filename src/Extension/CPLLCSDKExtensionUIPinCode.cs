@@ -17,12 +17,8 @@ public class CPLLCSDKExtensionUIPinCode : CPLLCSDKExtensionUIBase
     private long minutes = 5;
     private SOLNOTECTimer timer;
 
-    public CPLLCSDKExtensionUIPinCode(ICPLLCOwner owner, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, int id)
+    public CPLLCSDKExtensionUIPinCode(ICPLLCOwner owner, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, int id) : base(owner, settings, settings?.coverType, id)
     {
-        azw(owner);
-        azw(settings);
-        azw(settings?.coverType);
-        azw(id);
         Prefix = "pinCode";
         this.device = device;
     }

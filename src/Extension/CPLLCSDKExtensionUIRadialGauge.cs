@@ -9,12 +9,8 @@ public class CPLLCSDKExtensionUIRadialGauge<T> : CPLLCSDKExtensionUIBase where T
     private readonly T maximum;
     private readonly int lines;
 
-    public CPLLCSDKExtensionUIRadialGauge(ICPLLCOwner owner, string item, int id, T minimum, T maximum, int lines)
+    public CPLLCSDKExtensionUIRadialGauge(ICPLLCOwner owner, string item, int id, T minimum, T maximum, int lines) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "gauge";
         this.minimum = minimum;
         this.maximum = maximum;

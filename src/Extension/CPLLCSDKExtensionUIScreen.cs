@@ -11,12 +11,8 @@ public class CPLLCSDKExtensionUIScreen : CPLLCSDKExtensionUIBase
 {
     private readonly SOLNOTECBaseDevice device;
 
-    public CPLLCSDKExtensionUIScreen(ICPLLCOwner owner, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, int id)
+    public CPLLCSDKExtensionUIScreen(ICPLLCOwner owner, SOLNOTECBaseDevice device, CPLLCSDKDeviceSettings settings, int id) : base(owner, settings, settings?.coverType, id)
     {
-        azw(owner);
-        azw(settings);
-        azw(settings?.coverType);
-        azw(id);
         Prefix = "screen";
         this.device = device;
     }

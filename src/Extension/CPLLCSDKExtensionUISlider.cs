@@ -12,12 +12,8 @@ public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIBase where T : st
     private T maximum;
     private T step;
 
-    public CPLLCSDKExtensionUISlider(ICPLLCOwner owner, string item, int id, string units)
+    public CPLLCSDKExtensionUISlider(ICPLLCOwner owner, string item, int id, string units) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "slider";
         Label = item;
         Units = units;

@@ -8,12 +8,8 @@ public class CPLLCSDKExtensionUITextDisplay : CPLLCSDKExtensionUIBase
     private readonly string[] texts = Enumerable.Repeat(string.Empty, cTexts).ToArray();
     private readonly int rows;
 
-    public CPLLCSDKExtensionUITextDisplay(ICPLLCOwner owner, string item, int id, int rows)
+    public CPLLCSDKExtensionUITextDisplay(ICPLLCOwner owner, string item, int id, int rows) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "text";
         this.rows = rows;
     }

@@ -11,12 +11,8 @@ public partial class CPLLCSDKExtensionUITextList
     private readonly List<string> items = new List<string>();
     private int page;
 
-    public CPLLCSDKExtensionUITextList(ICPLLCOwner owner, string type, int id, string item, int number = cRows)
+    public CPLLCSDKExtensionUITextList(ICPLLCOwner owner, string type, int id, string item, int number = cRows) : base(owner, owner?.Settings, type, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(type);
-        azw(id);
         azx(Math.Max(1, number));
         Prefix = "textList";
         Item = item;

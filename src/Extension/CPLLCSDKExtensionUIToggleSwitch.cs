@@ -9,12 +9,8 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
     private string label;
     private bool value;
 
-    public CPLLCSDKExtensionUIToggleSwitch(ICPLLCOwner owner, string item, int id, string onText, string offText)
+    public CPLLCSDKExtensionUIToggleSwitch(ICPLLCOwner owner, string item, int id, string onText, string offText) : base(owner, owner?.Settings, item, id)
     {
-        azw(owner);
-        azw(owner?.Settings);
-        azw(item);
-        azw(id);
         Prefix = "toggle";
         OnText = onText;
         OffText = offText;
