@@ -32,6 +32,7 @@ public class HVACOverviewTests
         Assert.True(overview.addDevice(new CPLLCHVACDevice { Name = "Downstairs", ID = "2" }));
         Assert.False(overview.addDevice(new CPLLCHVACDevice { Name = "Attic", ID = "3" }));
         Assert.Equal((2, 2), (overview.Count, overview.Maximum));
+        Assert.Equal(new[] { "Upstairs", "Downstairs" }, new[] { 1, 2 }.Select(i => host.Owner.Properties[string.Format(ab.fr(-1208943639), i)].Value));
 
         Assert.Contains("text1101Text1", host.Owner.Properties.Keys);
         host.Run("button1111Press");

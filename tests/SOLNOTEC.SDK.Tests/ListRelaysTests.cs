@@ -16,17 +16,17 @@ public class ListRelaysTests
         public readonly List<(int Index, string Command)> Commands = new List<(int, string)>();
         public readonly List<(int Index, int Sub, string Command)> SubCommands = new List<(int, int, string)>();
 
-        public Relays(int number, Action<CPLLCSDKExtensionUIListRelays> setup, params (string Key, object Value)[] names)
+        public Relays(string[] names, Action<CPLLCSDKExtensionUIListRelays> setup)
         {
             Host = new Host();
-            List = new CPLLCSDKExtensionUIListRelays(Host.Owner, "Relay", 100, "Pool Relay", number);
+            List = new CPLLCSDKExtensionUIListRelays(Host.Owner, "Relay", 100, "Pool Relay", names.Length);
             setup?.Invoke(List);
             List.onCommand = (index, command) => { lock (Commands) { Commands.Add((index, command)); } };
             List.onSubCommand = (index, sub, command) => SubCommands.Add((index, sub, command));
             Host.Owner.beginExtension();
             List.establishAttributes();
             Host.Owner.endExtension(values => List.retrieveAttributes());
-            Host.Apply(names);
+            Host.Apply(names.Select((name, index) => (List.ioText(index), (object)name)).ToArray());
             List.establishProperties();
             List.establishActions();
             List.establishEvents();
@@ -35,35 +35,30 @@ public class ListRelaysTests
         }
     }
 
-    private static Relays named(Action<CPLLCSDKExtensionUIListRelays> setup = null) => new Relays(4, list =>
-    {
-        list.fromDevice = true;
-        list.setDefaultName(0, "Pump");
-        list.setDefaultName(3, "Heater");
-        setup?.Invoke(list);
-    });
+    /// <summary>Pump, Light and Heater, each named from its own item; slot 2 is left unnamed.</summary>
+    private static Relays named(Action<CPLLCSDKExtensionUIListRelays> setup = null) => new Relays(new[] { " Pump ", "Light", null, "Heater" }, setup);
 
     private static SOLNOTECTimer timer(CPLLCSDKExtensionUIListRelays list, int index) =>
         ((SOLNOTECTimer[])typeof(CPLLCSDKExtensionUIListRelays).GetField("timers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list))[index];
 
     [Fact]
-    public void RelaysAreNamedFromTheirAttributesOrDefaultNames()
+    public void RelaysAreNamedFromTheirOwnItemsOrFromDefaultNames()
     {
-        var single = new Relays(1, null, (new CPLLCSDKExtensionUIListRelays(new Host().Owner, "Relay", 100, "Pool Relay", 1).ioText(0), " Valve "));
-        Assert.Equal(("Valve", 1), (single.List.getName(0), single.List.Count));
-
         var relays = named();
-        Assert.Equal(2, relays.List.Count);
-        Assert.Equal((0, 3, -1), (relays.List.find(" pump"), relays.List.find("HEATER"), relays.List.find("Light")));
+        Assert.Equal(("Pump", "Light", "Heater", 3), (relays.List.getName(0), relays.List.getName(1), relays.List.getName(3), relays.List.Count));
+        Assert.Equal((0, 3, -1), (relays.List.find(" pump"), relays.List.find("HEATER"), relays.List.find("Fan")));
         Assert.False(relays.List.isNamed(2));
+
+        var fromDevice = new Relays(new[] { "Pump", null }, list => { list.fromDevice = true; list.setDefaultName(1, "Valve"); });
+        Assert.Equal((-1, 1, 1), (fromDevice.List.find("Pump"), fromDevice.List.find("Valve"), fromDevice.List.Count));
     }
 
     [Fact]
     public void SwitchCommandsReachOnCommandOnlyForNamedRelaysWhileActive()
     {
         var relays = named();
-        relays.Host.Run("toggle101Set", ("value", true));
-        relays.List.command(1, on);
+        relays.Host.Run("toggle102Set", ("value", true));
+        relays.List.command(2, on);
         Assert.Equal(new[] { (3, on) }, relays.Commands);
 
         relays.Host.Owner.isLicensed = false;
@@ -91,27 +86,49 @@ public class ListRelaysTests
     }
 
     [Fact]
-    public void SetStateUpdatesSwitchAndPageAndRaisesEventsOnlyOnARealChange()
+    public void SetStateUpdatesSwitchAndPageAndRaisesEachRelaysOwnEventsOnlyOnARealChange()
     {
         var relays = named(list => list.hasTimer = true);
+        Assert.Equal(6, relays.Host.Owner.Events.Count);
         relays.List.setState(3, true);
-        Assert.Equal((true, true), (relays.Host["toggle101Value"], relays.Host["toggle153Value"]));
+        Assert.Equal((true, true), (relays.Host["toggle102Value"], relays.Host["toggle153Value"]));
         Assert.Equal(relays.List.StateOn, relays.Host[CPLLCSDKUIX.uiPageSubTitle(relays.List.uiPage(3))]);
         relays.List.setState(3, false);
         relays.List.setState(3, false);
-        relays.List.setState(3, true, available: false);
-        Assert.Single(relays.Host.Events);
-        Assert.Equal(ab.fr(-1208996749), relays.Host["toggle101Secondary"]);
-        Assert.False(relays.List.isOn(0));
+        relays.List.setState(3, true);
+        relays.List.setState(0, false);
+        relays.List.setState(0, true);
+        relays.List.setState(3, false, available: false);
+        Assert.Equal((3, 3), (relays.Host.Events.Count, relays.Host.Events.Distinct().Count()));
+        Assert.Equal(ab.fr(-1208996749), relays.Host["toggle102Secondary"]);
+        Assert.False(relays.List.isOn(1));
     }
 
     [Fact]
-    public void AllOnAndAllOffCommandEveryNamedRelay()
+    public void SequenceActionsTakeARelayByNameAndAllOnAndAllOffCommandEveryNamedRelay()
+    {
+        var relays = named(list => { list.hasTimer = true; list.hasCycle = true; list.hasAll = true; });
+        foreach (var (command, name) in new[] { (on, "light"), (off, "Heater"), (toggle, "Pump"), (cycle, "Light") })
+        {
+            var action = relays.Host.Owner.Actions[relays.List.caCommand(command)];
+            relays.Host.Run(action.Name, new[] { (action.Parameters[0].Name, (object)name) }.Concat(action.Parameters.Skip(1).Select(p => (p.Name, (object)3L))).ToArray());
+        }
+        Assert.Equal(new[] { (1, on), (3, off), (0, toggle), (1, cycle) }, relays.Commands);
+        Assert.Equal(3, relays.List.getRunMinutes(1));
+
+        relays.Commands.Clear();
+        relays.Host.Run(relays.List.caAll(on));
+        relays.Host.Run(relays.List.caAll(off));
+        Assert.Equal(new[] { (0, on), (1, on), (3, on), (0, off), (1, off), (3, off) }, relays.Commands);
+    }
+
+    [Fact]
+    public void AllOnAndAllOffButtonsCommandEveryNamedRelay()
     {
         var relays = named(list => list.hasAll = true);
         relays.Host.Run("button200Press");
         relays.Host.Run("button201Press");
-        Assert.Equal(new[] { (0, on), (3, on), (0, off), (3, off) }, relays.Commands);
+        Assert.Equal(new[] { (0, on), (1, on), (3, on), (0, off), (1, off), (3, off) }, relays.Commands);
     }
 
     [Fact]
@@ -129,24 +146,19 @@ public class ListRelaysTests
     }
 
     [Fact]
-    public void SequenceActionTakesTheRelayByName()
-    {
-        var relays = named();
-        var action = relays.Host.Owner.Actions[relays.List.caCommand(cycle)];
-        relays.Host.Run(action.Name, (action.Parameters[0].Name, "heater"));
-        Assert.Equal(new[] { (3, cycle) }, relays.Commands);
-    }
-
-    [Fact]
-    public void CreateUIGroupsTheNamedSwitchesAndCreatePagesHoldsTheirDetails()
+    public void CreateUIGroupsTheNamedSwitchesAndCreatePagesGivesEachRelayItsOwnPageAndTitle()
     {
         var relays = named(list => list.hasTimer = true);
         var ui = relays.List.createUI(12);
         Assert.Contains("<controlGroup>", ui);
-        Assert.Equal(2, ui.Split("<toggleSwitch").Length - 1);
-        var pages = relays.List.createPages();
-        Assert.Equal(2, pages.Split("<page").Length - 1);
-        Assert.Contains("id=\"toggle153\"", pages);
-        Assert.Contains("id=\"slider103\"", pages);
+        Assert.Equal(3, ui.Split("<toggleSwitch").Length - 1);
+        var pages = relays.List.createPages().Split("<page").Skip(1).ToArray();
+        Assert.Equal(3, pages.Length);
+        foreach (var (page, index, name) in pages.Zip(new[] { (0, "Pump"), (1, "Light"), (3, "Heater") }, (page, relay) => (page, relay.Item1, relay.Item2)))
+        {
+            Assert.Contains("\"" + relays.List.uiPage(index) + "\"", page);
+            Assert.Contains("id=\"slider10" + index + "\"", page);
+            Assert.Single(relays.Host.Last, property => Equals(property.Value, name) && page.Split(">")[0].Contains(property.Key));
+        }
     }
 }
