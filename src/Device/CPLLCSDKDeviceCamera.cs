@@ -250,8 +250,10 @@ namespace SOLNOTEC.SDK.Device {
 
             // The handler closes over v, so the 250 ms repeat resends the speeds of the Start
             // call. A single-axis speed is sent on both axes, and a missing speed as 0. Any command
-            // other than Start or Stop sends setMoveStop.
+            // other than Start or Stop sends setMoveStop. Nothing is sent unless isAllowed.
             owner.Actions[name].onExecuted += (a, v) => {
+
+                if (!isAllowed) { return; }
 
                 var command = SOLNOTECAction.getString(v, "command");
                 var speed = SOLNOTECAction.getDoubleNull(v, "speed");
@@ -284,10 +286,10 @@ namespace SOLNOTEC.SDK.Device {
             };
         }
         private void createUIFlat(string name, Action action) {
-            // The action is parameterless. The handler calls the given method directly, and those
-            // methods do not check isAllowed themselves.
+            // The action is parameterless. The given methods do not check isAllowed themselves, so
+            // the handler calls them only when isAllowed.
             SOLNOTECAction.UI(owner, name).onExecuted += (a, v) => {
-                action();
+                if (isAllowed) { action(); }
             };
         }
         private void createStreams() {

@@ -121,7 +121,7 @@ public class CameraTests
     }
 
     [Fact]
-    public void PresetsAreRecalledAndSavedOnlyInRangeAndWhileLicensed()
+    public void PresetsAreRecalledAndSavedOnlyInRangeAndNothingIsSentWhileUnlicensed()
     {
         var (host, _, hardware, _) = linked();
         host.Run("PresetRecall", ("presetString", "3"));
@@ -133,6 +133,9 @@ public class CameraTests
         var (unlicensed, _, unlicensedHardware, _) = linked(licensed: false);
         Assert.Equal(SceneControllerSaveError.Denied, ((SceneControllerSceneSaveResult)unlicensed.Run("PresetSaveAs", ("presetString", "2"))).Error);
         unlicensed.Run("PresetRecall", ("presetString", "2"));
+        unlicensed.Run("PanLeft", ("command", CommandFunction.Start), ("speed", 0.3));
+        unlicensed.Run("PanLeft", ("command", CommandFunction.Pulse));
+        unlicensed.Run("PrivacyOn");
         Assert.Empty(unlicensedHardware.Commands);
     }
 }
