@@ -46,6 +46,7 @@ public class CPLLCSDKExtensionUIPinCode : CPLLCSDKExtensionUIBase
         pin = azw().nd.getString(ioPin)?.Trim() ?? string.Empty;
         minutes = Math.Max(1, azw().nd.getLong(ioMinutes));
         setLocked(hasPinCode);
+        updateUI();
     }
 
     public override void establishProperties()

@@ -40,7 +40,7 @@ public class ShowerTests
         host.Apply(("pinCode20Pin", "1234"));
         Assert.Contains("<pinCode", screen(host));
         Assert.Contains("pin=\"true\"", screen(host));
-        Assert.Equal(true, host["pinCode20Locked"]);
+        Assert.Equal((true, true), (host["pinCode20Locked"], host["pinCode20Visible"]));
     }
 
     [Fact]
