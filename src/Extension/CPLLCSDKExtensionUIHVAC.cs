@@ -95,6 +95,13 @@ public class CPLLCSDKExtensionUIHVAC : CPLLCSDKExtensionUIBase
     /// <summary>The status button's icon: the icon of the current mode's button, which is the mode's name.</summary>
     public string getIcon() => cModes.Contains(mode) ? mode : string.Empty;
 
+    /// <summary>The buttons' own initializeUI enables each of them, so the page shows its mode after them.</summary>
+    public override void initializeUI()
+    {
+        base.initializeUI();
+        updateUI();
+    }
+
     public override void updateUI(bool visible = true, bool enabled = true)
     {
         base.updateUI(visible, enabled);

@@ -81,6 +81,8 @@ public class HVACOverviewTests
         hvac.establishProperties();
         hvac.establishActions();
         hvac.Link();
+        hvac.initializeUI();
+        Assert.Equal((false, true), (host["button1010Enabled"], host["button1012Enabled"]));
         host.Run("button1012Press");
         Assert.Equal(("setMode", "cool"), (hardware.Last.Command, hardware.Last.Args[0]));
         Assert.StartsWith("Off", hvac.getLabel());
