@@ -1,8 +1,9 @@
 namespace SOLNOTEC.SDK.Extension;
 
 /// <summary>
-/// A switch with a label, its on/off text and a secondary line. The host sets it through its
-/// action; what it shows follows setValue, so a command shows only once its result is reported.
+/// A switch with a label and a secondary line, which setValue fills with the on or off text. The
+/// host sets it through its action; what it shows follows setValue, so a command shows only once
+/// its result is reported.
 /// </summary>
 public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
 {
@@ -25,7 +26,6 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
 
     protected string prLabel => Id + "Label";
     protected string prValue => Id + "Value";
-    protected string prText => Id + "Text";
     protected string prSecondary => Id + "Secondary";
     protected string caSet => Id + "Set";
 
@@ -34,7 +34,6 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
         base.establishProperties();
         addProperty<string>(prLabel);
         addProperty<bool>(prValue);
-        addProperty<string>(prText);
         addProperty<string>(prSecondary);
     }
 
@@ -70,11 +69,11 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
     {
         value = on;
         setProperty(prValue, on);
-        setProperty(prText, on ? OnText : OffText);
+        setProperty(prSecondary, on ? OnText : OffText);
     }
 
     public void setSecondary(string text) => setProperty(prSecondary, text);
 
     public override string createUI(int indent = 12) => uiControl(indent, "toggleSwitch", ("label", prLabel), ("value", prValue),
-        ("text", prText), ("secondary", prSecondary), ("action", caSet), ("navigation", Navigation));
+        ("secondary", prSecondary), ("action", caSet), ("navigation", Navigation));
 }

@@ -101,6 +101,8 @@ public class ListRelaysTests
         relays.List.setState(3, false, available: false);
         Assert.Equal((3, 3), (relays.Host.Events.Count, relays.Host.Events.Distinct().Count()));
         Assert.Equal(ab.fr(-1208996749), relays.Host["toggle102Secondary"]);
+        relays.List.setState(3, true);
+        Assert.Equal((relays.List.StateOn, relays.List.StateOn), (relays.Host["toggle102Secondary"], relays.Host["toggle153Secondary"]));
         Assert.False(relays.List.isOn(1));
     }
 
