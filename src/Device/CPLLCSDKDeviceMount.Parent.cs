@@ -14,8 +14,8 @@ public partial class CPLLCSDKDeviceMount
     private readonly ICPLLCOwner owner;
     private readonly CPLLCSDKExtensionUIButton boost;
     private readonly CPLLCSDKExtensionUIButton schedules;
-    private readonly List<CPLLCSDKExtensionUIButton> onValues;
-    private readonly List<CPLLCSDKExtensionUIButton> otherValues;
+    private readonly IEnumerable<CPLLCSDKExtensionUIButton> onValues;
+    private readonly IEnumerable<CPLLCSDKExtensionUIButton> otherValues;
     private readonly CPLLCSDKExtensionUISlider<long> duration;
     private readonly CPLLCSDKExtensionUISlider<long> speed;
 
@@ -25,8 +25,8 @@ public partial class CPLLCSDKDeviceMount
         this.owner = owner;
         this.boost = boost;
         this.schedules = schedules;
-        this.onValues = (onValues ?? Enumerable.Empty<CPLLCSDKExtensionUIButton>()).ToList();
-        this.otherValues = (otherValues ?? Enumerable.Empty<CPLLCSDKExtensionUIButton>()).ToList();
+        this.onValues = onValues;
+        this.otherValues = otherValues;
         this.duration = duration;
         this.speed = speed;
     }

@@ -68,6 +68,7 @@ public class ListsTests
         var mount = new CPLLCSDKDeviceMount(host.Owner, boost, null, new[] { button(50, "On 1"), button(51, "On 2") }, new[] { button(70, "Away", "Mode") }, duration, speed);
         Assert.Equal(new[] { "Boost", "On 1", "On 2", "Away" }, mount.ui_buttons.Select(b => b.Value.text));
         Assert.Equal(new[] { duration, speed }, mount.ui_sliders);
+        Assert.Throws<NullReferenceException>(() => new CPLLCSDKDeviceMount(host.Owner, boost, null, null, null, null, null).ui_buttons.ToList());
 
         var pressed = 0;
         boost.onButtonPressed = () => pressed++;
