@@ -77,16 +77,16 @@ public class CPLLCIO : DriverEntity, ICPLLCOwner
         pollTimer = new SOLNOTECTimer(() => onPoll?.Invoke(), Math.Max(1, seconds), true, false);
     }
 
-    /// <summary>Creates the screen properties: the main screen's markup and its enable/disable form.</summary>
+    /// <summary>Creates the screen properties: the main screen's markup (under both names its callers write) and its enable/disable form.</summary>
     public void establishPropertiesUI()
     {
-        foreach (var name in new[] { "uiMainScreen", "uiEnableDisable" }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
+        foreach (var name in new[] { "uiMainScreen", "uiEnableDisable", ab.fr(-1208968421) }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
     }
 
-    /// <summary>Creates the properties of the device's tile: icon, title and mode lines.</summary>
+    /// <summary>Creates the properties of the device's tile: icon, title and mode lines, under every name its callers write.</summary>
     public void establishPropertiesMain()
     {
-        foreach (var name in new[] { "uiIcon", "uiTitle", "uiMainModeDisplay", "uiModeMenuDisplay" }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
+        foreach (var name in new[] { "uiIcon", "uiTitle", "uiMainModeDisplay", "uiModeMenuDisplay", ab.fr(-1208969179), ab.fr(-1208969164), ab.fr(-1208968242), ab.fr(-1208968225) }) { Properties[name] = new SOLNOTECProperty<string>(this, name); }
     }
 
     public void stopPolling()

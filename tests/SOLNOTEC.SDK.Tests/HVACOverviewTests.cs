@@ -35,6 +35,10 @@ public class HVACOverviewTests
         Assert.Equal(new[] { "Upstairs", "Downstairs" }, new[] { 1, 2 }.Select(i => host.Owner.Properties[string.Format(ab.fr(-1208943639), i)].Value));
 
         Assert.Contains("text1101Text1", host.Owner.Properties.Keys);
+        host.Apply(("pinCode20Pin", "1234"), ("screen10Title", "Climate"));
+        var screen = (string)host[ab.fr(-1208968421)];
+        Assert.Contains("pin=\"true\"", screen);
+        Assert.Contains("<statusButton id=\"statusButton101\"", screen);
         host.Run("button1111Press");
         Assert.Equal(new[] { true }, states);
     }
@@ -45,9 +49,15 @@ public class HVACOverviewTests
         var (host, overview, _, _) = linked();
         var device = new CPLLCHVACDevice { Name = "Upstairs", mode = "heat", currentTemp = 21.5 };
         overview.addDevice(device);
-        host.Owner.isInitialized = true;
+        host.Owner.isLicensed = false;
         overview.update(device);
+        Assert.False(host.Owner.isInitialized);
+
+        host.Owner.isLicensed = true;
+        overview.update(device);
+        Assert.True(host.Owner.isInitialized);
         Assert.Equal(("Upstairs", "Off 0°C", "off"), (host["statusButton100Name"], host["statusButton100Status"], host["statusButton100Icon"]));
+        Assert.Equal(("Off", "0°C", ab.fr(-1208948961)), (host["text1001Text1"], host["text1001Text2"], host[ab.fr(-1208968242)]));
 
         host.Owner.Settings.isDevice = true;
         overview.update(device);
