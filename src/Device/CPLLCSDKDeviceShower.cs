@@ -601,7 +601,7 @@ namespace SOLNOTEC.SDK.Device
             // The temperature is appended only while the device is both available and running.
             if (!(device.isAvailable && device.isRunning)) return s;
 
-            return $"{s} at {convertTemperature(device.currentTemp)}{temperatureUnits()}";
+            return $"{s} at {Math.Round(convertTemperature(device.currentTemp), 1)}{temperatureUnits()}";
         }
 
         public void update()
@@ -635,9 +635,10 @@ namespace SOLNOTEC.SDK.Device
 
             ((SOLNOTECProperty<bool>)owner.Properties[cPropertyLicensed]).Value = device.isAvailable;
             
-            double current = convertTemperature(device.currentTemp);
+            // Shown to one decimal, so 100 °F on a Celsius display shows as 37.8 °C.
+            double current = Math.Round(convertTemperature(device.currentTemp), 1);
 
-            double target = convertTemperature(device.targetTemp.value);
+            double target = Math.Round(convertTemperature(device.targetTemp.value), 1);
 
             string state = device.isRunning ? $"{current}{temperatureUnits()} > {target}{temperatureUnits()}" : $"{target}{temperatureUnits()}";
             

@@ -93,6 +93,7 @@ public class ShowerTests
         var (celsius, _, celsiusHardware, _) = linked(s => { s.tempScale = CPLLCSDKTemperatureScale.Celsius; s.isDevice = true; }, useFahrenheit: true);
         Assert.Equal(38L, celsius["slider50Value"]);
         Assert.Equal(10L, ((Crestron.DeviceDrivers.EntityModel.Data.DriverEntityValueRange)celsius["gauge60Range"]).Min);
+        Assert.Equal(("37.8°C", "37.8°C"), (celsius["text30Text2"], celsius["gauge60Line2"]));
         celsius.Run("slider50Set", ("value", 40L));
         Assert.Equal(104d, celsiusHardware.Last.Args[0]);
 
