@@ -721,12 +721,12 @@ namespace SOLNOTEC.SDK.Device {
                 // At least one axis is required. A call with neither pan nor tilt sends nothing.
                 if (!isAllowed || (pan == null && tilt == null)) { return; }
 
-                // Pan is clamped only when the range is ordered. Math.Max/Min over an inverted
-                // range would otherwise force it to the minimum.
+                // Pan and tilt are each clamped only when their range is ordered. Math.Max/Min over
+                // an inverted range would otherwise force it to the minimum.
                 if (pan != null && device.pan.min <= device.pan.max) {
                     pan = Math.Max(device.pan.min, Math.Min(device.pan.max, pan.Value));
                 }
-                if (tilt != null) { tilt = Math.Max(device.tilt.min, Math.Min(device.tilt.max, tilt.Value)); }
+                if (tilt != null && device.tilt.min <= device.tilt.max) { tilt = Math.Max(device.tilt.min, Math.Min(device.tilt.max, tilt.Value)); }
 
                 // The target is stored locally before sending, so the following Update reports it
                 // without waiting for a poll.
