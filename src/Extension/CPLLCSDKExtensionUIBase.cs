@@ -26,28 +26,28 @@ public abstract class CPLLCSDKExtensionUIBase : ICPLLCExtension
 
     protected CPLLCSDKExtensionUIBase(ICPLLCOwner owner, CPLLCSDKDeviceSettings settings, string type, int id)
     {
-        azw(owner);
-        azw(settings);
-        azw(type);
-        azw(id);
+        setOwner(owner);
+        setSettings(settings);
+        setType(type);
+        setId(id);
     }
 
     // owner, settings, type and id, set once by the constructor
-    protected void azw(ICPLLCOwner value) => owner = value;
-    protected void azw(CPLLCSDKDeviceSettings value) => settings = value;
-    protected void azw(string value) => type = value;
-    protected void azw(int value) => id = value;
-    protected ICPLLCOwner azw() => owner;
-    protected CPLLCSDKDeviceSettings cms() => settings;
-    protected string cmu() => type;
-    protected int cmt() => id;
+    protected void setOwner(ICPLLCOwner value) => owner = value;
+    protected void setSettings(CPLLCSDKDeviceSettings value) => settings = value;
+    protected void setType(string value) => type = value;
+    protected void setId(int value) => id = value;
+    protected ICPLLCOwner getOwner() => owner;
+    protected CPLLCSDKDeviceSettings getSettings() => settings;
+    protected string getType() => type;
+    protected int getId() => id;
 
     /// <summary>The number of slots the control has.</summary>
-    protected void azx(int value) => count = value;
-    protected int azx() => count;
+    protected void setSlotCount(int value) => count = value;
+    protected int getSlotCount() => count;
 
     /// <summary>The console handler as set, whatever the owner's testing state.</summary>
-    protected Action<string> azf => console;
+    protected Action<string> consoleHandler => console;
 
     /// <summary>Console output, handed out only while the owner is testing (or there is none).</summary>
     public Action<string> onConsole
@@ -90,7 +90,7 @@ public abstract class CPLLCSDKExtensionUIBase : ICPLLCExtension
     {
         foreach (var child in ChildElements)
         {
-            child.onConsole = azf;
+            child.onConsole = consoleHandler;
             child.onException = onException;
             child.Link(isTesting);
         }
@@ -155,7 +155,7 @@ public abstract class CPLLCSDKExtensionUIBase : ICPLLCExtension
 
     protected SOLNOTECProperty<T> addProperty<T>(string name, string range = null, string availableValues = null)
     {
-        var property = new SOLNOTECProperty<T>(owner, name, range, availableValues, cmu(), null, false, true);
+        var property = new SOLNOTECProperty<T>(owner, name, range, availableValues, getType(), null, false, true);
         owner.Properties[name] = property;
         return property;
     }
@@ -177,7 +177,7 @@ public abstract class CPLLCSDKExtensionUIBase : ICPLLCExtension
     /// <summary>Registers an action; define adds its parameters. A label offers it to sequences.</summary>
     protected SOLNOTECAction addAction(string name, string label, Action<IDictionary<string, DriverEntityValue>> handler, Action<SOLNOTECAction> define = null)
     {
-        var action = new SOLNOTECAction(owner, name) { Label = label, onConsole = azf, onException = onException };
+        var action = new SOLNOTECAction(owner, name) { Label = label, onConsole = consoleHandler, onException = onException };
         define?.Invoke(action);
         action.Create();
         action.onExecuted += (a, parameters) => handler(parameters);

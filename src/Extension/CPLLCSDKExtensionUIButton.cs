@@ -20,16 +20,16 @@ public class CPLLCSDKExtensionUIButton : CPLLCSDKExtensionUIBase
     protected string evPressed => Id + "Pressed";
 
     /// <summary>The text can be renamed in the configuration, unless noAttributes or no item is given.</summary>
-    private bool hasAttributes => !Value.noAttributes && !string.IsNullOrEmpty(cmu());
+    private bool hasAttributes => !Value.noAttributes && !string.IsNullOrEmpty(getType());
 
     public override void establishAttributes()
     {
-        if (hasAttributes) { azw().nd.addString(Id, friendlyName(cmu(), Value.text), "Text shown on the button", Value.uiText, false, false); }
+        if (hasAttributes) { getOwner().nd.addString(Id, friendlyName(getType(), Value.text), "Text shown on the button", Value.uiText, false, false); }
     }
 
     public override void retrieveAttributes()
     {
-        if (hasAttributes) { Value.uiText = azw().nd.getString(Id) ?? Value.uiText; }
+        if (hasAttributes) { Value.uiText = getOwner().nd.getString(Id) ?? Value.uiText; }
     }
 
     public override void establishProperties()
@@ -42,13 +42,13 @@ public class CPLLCSDKExtensionUIButton : CPLLCSDKExtensionUIBase
     public override void establishActions()
     {
         if (!Value.hasAction) { return; }
-        addAction(caPress, hasSequence ? friendlyName(cmu(), Value.text) : null, parameters => press());
+        addAction(caPress, hasSequence ? friendlyName(getType(), Value.text) : null, parameters => press());
     }
 
     public override void establishEvents()
     {
         removeEvent(evPressed);
-        if (hasEvent) { addEvent(evPressed, friendlyName(cmu(), Value.text)); }
+        if (hasEvent) { addEvent(evPressed, friendlyName(getType(), Value.text)); }
     }
 
     public override void initializeUI() => updateUI(Value.uiText, Value.icon, true, Value.active);

@@ -9,10 +9,10 @@ public class CPLLCSDKExtensionUIButtonList : CPLLCSDKExtensionUIBase
 
     public CPLLCSDKExtensionUIButtonList(ICPLLCOwner owner, string type, int id, string item, int number) : base(owner, owner?.Settings, type, id)
     {
-        azx(Math.Max(0, number));
+        setSlotCount(Math.Max(0, number));
         Prefix = "buttonList";
         Item = item;
-        for (int i = 0; i < azx(); i++)
+        for (int i = 0; i < getSlotCount(); i++)
         {
             buttons.Add(new CPLLCSDKExtensionUIButton(owner, item, id + i, new CPLLCSDKUIXButton { text = $"{item} {i + 1}", uiText = string.Empty, noAttributes = true }));
         }
@@ -41,7 +41,7 @@ public class CPLLCSDKExtensionUIButtonList : CPLLCSDKExtensionUIBase
     public void setNames(IEnumerable<string> values)
     {
         names.Clear();
-        names.AddRange((values ?? Enumerable.Empty<string>()).Take(azx()));
+        names.AddRange((values ?? Enumerable.Empty<string>()).Take(getSlotCount()));
         showButtons();
     }
 

@@ -23,13 +23,13 @@ public class CPLLCSDKExtensionUIEnableDisable : CPLLCSDKExtensionUIBase
 
     public override IEnumerable<CPLLCSDKExtensionUIBase> ChildElements { get { yield return toggle; } }
 
-    public override void establishAttributes() => azw().nd.addBool(Id, friendlyName(cmu(), "Enabled"), "The screen starts enabled", State);
+    public override void establishAttributes() => getOwner().nd.addBool(Id, friendlyName(getType(), "Enabled"), "The screen starts enabled", State);
 
-    public override void retrieveAttributes() => setState(azw().nd.getBool(Id));
+    public override void retrieveAttributes() => setState(getOwner().nd.getBool(Id));
 
     public override void initializeUI()
     {
-        toggle.initializeUI(friendlyName(cmu(), "Enabled"));
+        toggle.initializeUI(friendlyName(getType(), "Enabled"));
         toggle.setValue(State);
     }
 
@@ -37,7 +37,7 @@ public class CPLLCSDKExtensionUIEnableDisable : CPLLCSDKExtensionUIBase
     {
         onConsole?.Invoke($"{Id} state {state} (was {State}).");
         State = state;
-        azw().Base.isEnabled = state;
+        getOwner().Base.isEnabled = state;
         toggle.setValue(state);
         onValueChanged?.Invoke(state);
     }

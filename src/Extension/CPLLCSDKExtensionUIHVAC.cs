@@ -57,9 +57,9 @@ public class CPLLCSDKExtensionUIHVAC : CPLLCSDKExtensionUIBase
 
     public void setMode(string selected)
     {
-        onConsole?.Invoke($"{Id} mode {selected} requested [{device.Name}, mode={mode}, isDevice={cms().isDevice}].");
+        onConsole?.Invoke($"{Id} mode {selected} requested [{device.Name}, mode={mode}, isDevice={getSettings().isDevice}].");
         onButtonPressed?.Invoke();
-        if (cms().isDevice)
+        if (getSettings().isDevice)
         {
             device.setMode(selected);
             return;
@@ -79,7 +79,7 @@ public class CPLLCSDKExtensionUIHVAC : CPLLCSDKExtensionUIBase
         if (wasOn != (mode != "off")) { onStateChanged?.Invoke(!wasOn); }
     }
 
-    private bool celsius => cms().isCelsius(!useFahrenheit);
+    private bool celsius => getSettings().isCelsius(!useFahrenheit);
 
     private string temperatureText()
     {

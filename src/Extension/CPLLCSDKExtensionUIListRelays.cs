@@ -11,7 +11,7 @@ namespace SOLNOTEC.SDK.Extension
 	/// <summary>
 	/// Lists up to a fixed number of named relays as toggle switches, with optional per-relay
 	/// detail pages (run timer, sub-items), all-on/all-off buttons, sequence actions and on/off
-	/// events. Relays are addressed two ways: by index (slot 0..azx()-1) and by position (order
+	/// events. Relays are addressed two ways: by index (slot 0..getSlotCount()-1) and by position (order
 	/// among named slots only).
 	/// </summary>
 	public class CPLLCSDKExtensionUIListRelays : CPLLCSDKExtensionUIBase
@@ -128,13 +128,13 @@ namespace SOLNOTEC.SDK.Extension
 				throw new ArgumentException(ab.fr(-1208968859), ab.fr(-1208996316));
 			}
 
-			azw(owner);
-			azw(owner?.Settings);
-			azw(type);
-			azw(id);
+			setOwner(owner);
+			setSettings(owner?.Settings);
+			setType(type);
+			setId(id);
 			// The slot count is clamped to 0..cLimit, so a negative number gives an empty list and
 			// anything above 50 is cut to 50.
-			azx(Math.Max(0, Math.Min(number, cLimit)));
+			setSlotCount(Math.Max(0, Math.Min(number, cLimit)));
 
 			// Trimmed before use; itemStem must not be empty, since itemId reads its first
 			// character.
@@ -152,15 +152,15 @@ namespace SOLNOTEC.SDK.Extension
 			hasVisible = false;
 			hasEnable = false;
 
-			// All per-slot arrays share the clamped length from azx(), so every index check below
-			// against azx() guards them all.
-			states = new Nullable<bool>[azx()];
-			availability = Enumerable.Repeat(true, azx()).
+			// All per-slot arrays share the clamped length from getSlotCount(), so every index check below
+			// against getSlotCount() guards them all.
+			states = new Nullable<bool>[getSlotCount()];
+			availability = Enumerable.Repeat(true, getSlotCount()).
 				 ToArray();
-			timers = new SOLNOTECTimer[azx()];
-			runMinutes = new long[azx()];
+			timers = new SOLNOTECTimer[getSlotCount()];
+			runMinutes = new long[getSlotCount()];
 
-			for (int i = 0; i < azx(); ++i)
+			for (int i = 0; i < getSlotCount(); ++i)
 			{
 				switches.Add(new CPLLCSDKExtensionUIToggleSwitch(owner, Item, id + i, ab.fr(-1208967276), ab.fr(-1208967257))
 				{
@@ -226,7 +226,7 @@ namespace SOLNOTEC.SDK.Extension
 		}
 
 		/// <summary>
-		/// Counts named slots only, not the capacity from azx().
+		/// Counts named slots only, not the capacity from getSlotCount().
 		/// </summary>
 		public int Count						// number of individual items
 		{
@@ -416,7 +416,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private string pageTitle(int index)
 		{
-			return string.Format(ab.fr(-1208996135), Prefix, cmt(), index + 1);
+			return string.Format(ab.fr(-1208996135), Prefix, getId(), index + 1);
 		}
 
 		private static string eventOnName(int index)
@@ -451,11 +451,11 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void Dispose()
 		{
-			onConsole?.Invoke(Id + ab.fr(-1208994471) + cmu() + ab.fr(-1208974069));
+			onConsole?.Invoke(Id + ab.fr(-1208994471) + getType() + ab.fr(-1208974069));
 
 			// Timers are stopped before the controls are disposed, so an expiring timer cannot
 			// fire into disposed controls.
-			for (int i = 0; i < azx(); ++i) { stopTimer(i); }
+			for (int i = 0; i < getSlotCount(); ++i) { stopTimer(i); }
 			foreach (CPLLCSDKExtensionUIToggleSwitch toggle in switches) { toggle.Dispose(); }
 			foreach (CPLLCSDKExtensionUIToggleSwitch toggle in pageSwitches) { toggle.Dispose(); }
 			foreach (CPLLCSDKExtensionUISlider<long> slider in sliders) { slider.Dispose(); }
@@ -474,16 +474,16 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void Link(bool isTesting = false)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208954759), Id, cmu(), isTesting));
+			onConsole?.Invoke(string.Format(ab.fr(-1208954759), Id, getType(), isTesting));
 			base.Link(isTesting);
 
-			for (int i = 0; i < azx(); ++i)
+			for (int i = 0; i < getSlotCount(); ++i)
 			{
 				// Copied so each lambda captures its own slot rather than the shared loop
 				// variable.
 				int index = i;
 
-				switches[i].onConsole = azf;
+				switches[i].onConsole = consoleHandler;
 				switches[i].onException = onException;
 				// Main switches report a position among named slots; onSwitchChanged maps it back
 				// to a slot index.
@@ -492,7 +492,7 @@ namespace SOLNOTEC.SDK.Extension
 				switches[i].OffText = StateOff;
 				switches[i].Link(isTesting);
 
-				pageSwitches[i].onConsole = azf;
+				pageSwitches[i].onConsole = consoleHandler;
 				pageSwitches[i].onException = onException;
 				// Page switches belong to a fixed slot, so they pass the index straight through.
 				pageSwitches[i].onValueChanged = on => { command(index, on ? ab.fr(-1208947420) : ab.fr(-1208953729)); };
@@ -500,17 +500,17 @@ namespace SOLNOTEC.SDK.Extension
 				pageSwitches[i].OffText = StateOff;
 				pageSwitches[i].Link(isTesting);
 
-				sliders[i].onConsole = azf;
+				sliders[i].onConsole = consoleHandler;
 				sliders[i].onException = onException;
 				sliders[i].Link(isTesting);
 			}
 
-			allOnButton.onConsole = azf;
+			allOnButton.onConsole = consoleHandler;
 			allOnButton.onException = onException;
 			allOnButton.onButtonPressed = allOn;
 			allOnButton.Link(isTesting);
 
-			allOffButton.onConsole = azf;
+			allOffButton.onConsole = consoleHandler;
 			allOffButton.onException = onException;
 			allOffButton.onButtonPressed = allOff;
 			allOffButton.Link(isTesting);
@@ -535,11 +535,11 @@ namespace SOLNOTEC.SDK.Extension
 		/// </summary>
 		private void linkSubGroup(int index, SubGroup group, int first)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996194), Id, cmu(), index, first, group.Switches.Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996194), Id, getType(), index, first, group.Switches.Count));
 
 			if (first == 0)
 			{
-				group.AllOn.onConsole = azf;
+				group.AllOn.onConsole = consoleHandler;
 				group.AllOn.onException = onException;
 				group.AllOn.onButtonPressed = () =>
 				{
@@ -549,7 +549,7 @@ namespace SOLNOTEC.SDK.Extension
 				};
 				group.AllOn.Link(testing);
 
-				group.AllOff.onConsole = azf;
+				group.AllOff.onConsole = consoleHandler;
 				group.AllOff.onException = onException;
 				group.AllOff.onButtonPressed = () =>
 				{
@@ -563,7 +563,7 @@ namespace SOLNOTEC.SDK.Extension
 				int sub = i;
 				CPLLCSDKExtensionUIToggleSwitch toggle = group.Switches[i];
 
-				toggle.onConsole = azf;
+				toggle.onConsole = consoleHandler;
 				toggle.onException = onException;
 				toggle.onValueChanged = on => { onSubChanged(index, sub, on); };
 				toggle.OnText = StateOn;
@@ -610,24 +610,24 @@ namespace SOLNOTEC.SDK.Extension
 		public bool isOn(int index)
 		{
 			// An unknown (null) state counts as off.
-			return index >= 0 && index < azx() && states[index].GetValueOrDefault();
+			return index >= 0 && index < getSlotCount() && states[index].GetValueOrDefault();
 		}
 
 		public long getMinutes(int index)
 		{
-			return index >= 0 && index < azx() ? sliders[index].Value : 0;
+			return index >= 0 && index < getSlotCount() ? sliders[index].Value : 0;
 		}
 
 		public long getRunMinutes(int index)
 		{
-			return index >= 0 && index < azx() ? runMinutes[index] : 0;
+			return index >= 0 && index < getSlotCount() ? runMinutes[index] : 0;
 		}
 
 		public void setDefaultName(int index, string name)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208995974), Id, cmu(), index, name));
+			onConsole?.Invoke(string.Format(ab.fr(-1208995974), Id, getType(), index, name));
 
-			if (index < 0 || index >= azx() || string.IsNullOrWhiteSpace(name))
+			if (index < 0 || index >= getSlotCount() || string.IsNullOrWhiteSpace(name))
 			{
 				return;
 			}
@@ -637,7 +637,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void clearDefaultNames()
 		{
-			onConsole?.Invoke(Id + ab.fr(-1208994471) + cmu() + ab.fr(-1208996012));
+			onConsole?.Invoke(Id + ab.fr(-1208994471) + getType() + ab.fr(-1208996012));
 
 			defaultNames.Clear();
 		}
@@ -651,9 +651,9 @@ namespace SOLNOTEC.SDK.Extension
 
 		public bool setSubItems(int index, IList<string> names)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996038), Id, cmu(), index, names?.Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996038), Id, getType(), index, names?.Count));
 
-			if (!hasSubItems ||index < 0 || index >= azx())
+			if (!hasSubItems ||index < 0 || index >= getSlotCount())
 			{
 				return false;
 			}
@@ -671,13 +671,13 @@ namespace SOLNOTEC.SDK.Extension
 
 				if (!subGroups.TryGetValue(index, out SubGroup group))
 				{
-					// Each relay takes two button ids from cmt() + 4000: relay 3 gets 4006 and
+					// Each relay takes two button ids from getId() + 4000: relay 3 gets 4006 and
 					// 4007.
-					int id = cmt() + 4000 + index * 2;
+					int id = getId() + 4000 + index * 2;
 
 					group = new SubGroup()
 					{
-						AllOn = new CPLLCSDKExtensionUIButton(azw(), Item, id,
+						AllOn = new CPLLCSDKExtensionUIButton(getOwner(), Item, id,
 							new CPLLCSDKUIXButton()
 							{
 								icon		= SubIconOn,
@@ -688,7 +688,7 @@ namespace SOLNOTEC.SDK.Extension
 							hasSequence		= false,
 							hasEvent		= false
 						},
-						AllOff = new CPLLCSDKExtensionUIButton(azw(), Item, id + 1,
+						AllOff = new CPLLCSDKExtensionUIButton(getOwner(), Item, id + 1,
 							new CPLLCSDKUIXButton()
 							{
 								icon		= SubIconOff,
@@ -731,10 +731,10 @@ namespace SOLNOTEC.SDK.Extension
 
 				while (group.Switches.Count < subNames.Count)
 				{
-					// Sub-switch ids start at cmt() + 1000 + index * cLimit, one block of 50 per
+					// Sub-switch ids start at getId() + 1000 + index * cLimit, one block of 50 per
 					// relay, so the cap at cLimit keeps blocks apart. Switches are only added,
 					// never removed; a shorter list hides the extra ones through Count.
-					group.Switches.Add(new CPLLCSDKExtensionUIToggleSwitch(azw(), Item, cmt() + 1000 + index * cLimit + group.Switches.Count, ab.fr(-1208967276), ab.fr(-1208967257))
+					group.Switches.Add(new CPLLCSDKExtensionUIToggleSwitch(getOwner(), Item, getId() + 1000 + index * cLimit + group.Switches.Count, ab.fr(-1208967276), ab.fr(-1208967257))
 					{
 						hasSequence	= false,
 						hasSave		= false
@@ -789,7 +789,7 @@ namespace SOLNOTEC.SDK.Extension
 			}
 
 			// Runs outside subLock; initializeSubUI takes the lock itself.
-			if (azw().isInitialized)
+			if (getOwner().isInitialized)
 			{
 				initializeSubUI(index);
 			}
@@ -807,7 +807,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void setSubState(int index, int sub, bool on, bool available = true)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208995860), Id, cmu(), index, sub, on, available));
+			onConsole?.Invoke(string.Format(ab.fr(-1208995860), Id, getType(), index, sub, on, available));
 
 			lock (subLock)
 			{
@@ -831,7 +831,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void establishSubActions(SubGroup group, int first)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208995901), Id, cmu(), first, group.Switches.Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208995901), Id, getType(), first, group.Switches.Count));
 
 			if (first == 0)
 			{
@@ -847,7 +847,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void onSubChanged(int index, int sub, bool on)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208995914), Id, cmu(), index, sub, on, isActive));
+			onConsole?.Invoke(string.Format(ab.fr(-1208995914), Id, getType(), index, sub, on, isActive));
 
 			// Commands go out only while active, for a named relay and a sub-item still in range.
 			if (!isActive || !isNamed(index) || sub < 0 || sub >= subCount(index))
@@ -860,7 +860,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void initializeSubUI(int index)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996753), Id, cmu(), index));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996753), Id, getType(), index));
 
 			lock (subLock)
 			{
@@ -902,7 +902,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private string createSubUI(int index, int indent)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996798), Id, cmu(), index));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996798), Id, getType(), index));
 
 			lock (subLock)
 			{
@@ -953,15 +953,15 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishAttributes()
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208998610), Id, cmu(), azx(), hasTimer));
+			onConsole?.Invoke(string.Format(ab.fr(-1208998610), Id, getType(), getSlotCount(), hasTimer));
 
 			// Names come from the device when fromDevice is set, so no name settings are offered
 			// in that case.
 			if (!fromDevice)
 			{
-				for (int i = 0; i < azx(); ++i)
+				for (int i = 0; i < getSlotCount(); ++i)
 				{
-					azw().nd.addString(ioText(i), ioLabel(i), ab.fr(-1208996827), string.Empty, false, false);
+					getOwner().nd.addString(ioText(i), ioLabel(i), ab.fr(-1208996827), string.Empty, false, false);
 				}
 			}
 
@@ -982,7 +982,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void retrieveAttributes()
 		{
-			onConsole?.Invoke(Id + ab.fr(-1208994471) + cmu() + ab.fr(-1208994836));
+			onConsole?.Invoke(Id + ab.fr(-1208994471) + getType() + ab.fr(-1208994836));
 
 			// Rebuilt from scratch on each call; a slot with no name gets its default name, if
 			// set, and is otherwise dropped from named with its timer stopped.
@@ -990,9 +990,9 @@ namespace SOLNOTEC.SDK.Extension
 			named.Clear();
 
 			List<DriverEntityAvailableValue> values = new List<DriverEntityAvailableValue>();
-			for (int i = 0; i < azx(); ++i)
+			for (int i = 0; i < getSlotCount(); ++i)
 			{
-				string name = !fromDevice ? azw().nd.getString(ioText(i))?.Trim() ?? string.Empty : string.Empty;
+				string name = !fromDevice ? getOwner().nd.getString(ioText(i))?.Trim() ?? string.Empty : string.Empty;
 
 				if (name == string.Empty && defaultNames.TryGetValue(i, out string defaultName))
 				{
@@ -1035,7 +1035,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishProperties()
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996698), Id, cmu(), hasTimer, hasAll, hasSubItems));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996698), Id, getType(), hasTimer, hasAll, hasSubItems));
 
 			foreach (CPLLCSDKExtensionUIToggleSwitch toggle in switches)
 			{
@@ -1047,7 +1047,7 @@ namespace SOLNOTEC.SDK.Extension
 				addProperty<DriverEntityValueRange>
 					(prMinutes).Value = new DriverEntityValueRange(0, TimerMax, 1);
 
-				for (int i = 0; i < azx(); ++i)
+				for (int i = 0; i < getSlotCount(); ++i)
 				{
 					pageSwitches[i].establishProperties();
 					sliders[i].establishProperties();
@@ -1056,7 +1056,7 @@ namespace SOLNOTEC.SDK.Extension
 
 			if (hasPages())
 			{
-				for (int i = 0; i < azx(); ++i)
+				for (int i = 0; i < getSlotCount(); ++i)
 				{
 					addProperty<string>(pageTitle(i));
 					addProperty<string>(CPLLCSDKUIX.uiPageSubTitle(uiPage(i)));
@@ -1082,7 +1082,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void establishSubProperties(SubGroup group, int first)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996711), Id, cmu(), first, group.Switches.Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996711), Id, getType(), first, group.Switches.Count));
 
 			if (first == 0)
 			{
@@ -1098,7 +1098,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override void establishActions()
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208953152), Id, cmu(), Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208953152), Id, getType(), Count));
 
 			foreach (CPLLCSDKExtensionUIToggleSwitch toggle in switches)
 			{
@@ -1107,7 +1107,7 @@ namespace SOLNOTEC.SDK.Extension
 
 			if (hasTimer)
 			{
-				for (int i = 0; i < azx(); ++i)
+				for (int i = 0; i < getSlotCount(); ++i)
 				{
 					pageSwitches[i].establishActions();
 					sliders[i].establishActions();
@@ -1169,7 +1169,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void onSwitchChanged(int position, bool on)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996527), Id, cmu(), position, on, isActive));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996527), Id, getType(), position, on, isActive));
 
 			if (position < 0 || position >= named.Count)
 			{
@@ -1181,7 +1181,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void onSequenceCommand(string cmd, string name, long minutes)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996598), Id, cmu(), cmd, name, minutes));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996598), Id, getType(), cmd, name, minutes));
 
 			int index = find(name);
 
@@ -1194,7 +1194,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void commandAll(string cmd)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996384), Id, cmu(), cmd, isActive));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996384), Id, getType(), cmd, isActive));
 
 			// Iterates over a copy, so a change to named during the commands cannot break the
 			// loop.
@@ -1206,7 +1206,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void command(int index, string cmd, long minutes = -1)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996386), Id, cmu(), index, cmd, minutes, isActive));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996386), Id, getType(), index, cmd, minutes, isActive));
 
 			// Commands for inactive states or unnamed slots are dropped, and onCommand is not
 			// called either.
@@ -1243,7 +1243,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void startTimer(int index, long minutes)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208995818), Id, cmu(), index, minutes));
+			onConsole?.Invoke(string.Format(ab.fr(-1208995818), Id, getType(), index, minutes));
 
 			// Any running timer is replaced, so a repeated on restarts the countdown; zero minutes
 			// leaves no timer running.
@@ -1263,7 +1263,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void stopTimer(int index)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996423), Id, cmu(), index));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996423), Id, getType(), index));
 
 			lock (timerLock)
 			{
@@ -1276,7 +1276,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void onTimerExpired(int index)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996454), Id, cmu(), index));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996454), Id, getType(), index));
 
 			try
 			{
@@ -1291,24 +1291,24 @@ namespace SOLNOTEC.SDK.Extension
 			}
 			catch (Exception exc)
 			{
-				onException?.Invoke(Id + ab.fr(-1208994471) + cmu() + ab.fr(-1208997279), exc);
+				onException?.Invoke(Id + ab.fr(-1208994471) + getType() + ab.fr(-1208997279), exc);
 			}
 		}
 
 		private string eventName(int index, string suffix)
 		{
 			string name = names[index] + ab.fr(-1208961540) + suffix;
-			// eventItem on cms() chooses whether the event name also carries the item name.
-			return cms() != null && cms().eventItem ? CPLLCSDKExtensionUIBase.friendlyName(Item, name) : name;
+			// eventItem on getSettings() chooses whether the event name also carries the item name.
+			return getSettings() != null && getSettings().eventItem ? CPLLCSDKExtensionUIBase.friendlyName(Item, name) : name;
 		}
 
 		public override void establishEvents()
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208993551), Id, cmu(), Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208993551), Id, getType(), Count));
 
 			// Events for every slot are cleared, and only named slots get them back, so renamed or
 			// cleared slots lose their old events.
-			for (int i = 0; i < azx(); ++i)
+			for (int i = 0; i < getSlotCount(); ++i)
 			{
 				removeEvent(eventOnName(i));
 				removeEvent(eventOffName(i));
@@ -1323,7 +1323,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public override string createUI(int indent = 12)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208999299), Id, cmu(), indent, Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208999299), Id, getType(), indent, Count));
 
 			string buttons = hasAll && Count > 0 ?
 				CPLLCSDKUIX.uiButtonGroupBegin(indent) +
@@ -1349,7 +1349,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		public string createPages()
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208997263), Id, cmu(), hasTimer, hasSubItems, Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208997263), Id, getType(), hasTimer, hasSubItems, Count));
 
 			if (!hasPages())
 			{
@@ -1381,13 +1381,13 @@ namespace SOLNOTEC.SDK.Extension
 
 		public string createAlerts(int indent = 6)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208997336), Id, cmu(), indent));
+			onConsole?.Invoke(string.Format(ab.fr(-1208997336), Id, getType(), indent));
 			return string.Empty;
 		}
 
 		public override void initializeUI()
 		{
-			onConsole?.Invoke(Id + ab.fr(-1208994471) + cmu() + ab.fr(-1208994388));
+			onConsole?.Invoke(Id + ab.fr(-1208994471) + getType() + ab.fr(-1208994388));
 
 			// Switches are filled by position, so switch i shows the i-th named slot.
 			for (int i = 0; i < named.Count; ++i)
@@ -1425,9 +1425,9 @@ namespace SOLNOTEC.SDK.Extension
 
 		public void setState(int index, bool on, bool available = true)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208997368), Id, cmu(), index, on, available));
+			onConsole?.Invoke(string.Format(ab.fr(-1208997368), Id, getType(), index, on, available));
 
-			if (index < 0 || index >= azx())
+			if (index < 0 || index >= getSlotCount())
 			{
 				return;
 			}
@@ -1464,7 +1464,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void updateSwitch(int position)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208997148), Id, cmu(), position));
+			onConsole?.Invoke(string.Format(ab.fr(-1208997148), Id, getType(), position));
 
 			// position must be valid for named; callers find it with named.IndexOf or loop over
 			// named.
@@ -1486,7 +1486,7 @@ namespace SOLNOTEC.SDK.Extension
 
 		private void updatePage(int index)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208997173), Id, cmu(), index));
+			onConsole?.Invoke(string.Format(ab.fr(-1208997173), Id, getType(), index));
 
 			if (hasTimer)
 			{

@@ -37,14 +37,14 @@ public class CPLLCSDKExtensionUIPinCode : CPLLCSDKExtensionUIBase
 
     public override void establishAttributes()
     {
-        azw().nd.addString(ioPin, "PIN", "PIN that guards the screen of " + device?.Name + "; empty for none", pin, false, false);
-        azw().nd.addNumber(ioMinutes, "PIN minutes", "Minutes the screen stays unlocked", minutes, 1, 60, false, false);
+        getOwner().nd.addString(ioPin, "PIN", "PIN that guards the screen of " + device?.Name + "; empty for none", pin, false, false);
+        getOwner().nd.addNumber(ioMinutes, "PIN minutes", "Minutes the screen stays unlocked", minutes, 1, 60, false, false);
     }
 
     public override void retrieveAttributes()
     {
-        pin = azw().nd.getString(ioPin)?.Trim() ?? string.Empty;
-        minutes = Math.Max(1, azw().nd.getLong(ioMinutes));
+        pin = getOwner().nd.getString(ioPin)?.Trim() ?? string.Empty;
+        minutes = Math.Max(1, getOwner().nd.getLong(ioMinutes));
         setLocked(hasPinCode);
         updateUI();
     }

@@ -27,25 +27,25 @@ public class CPLLCSDKExtensionUIScreen : CPLLCSDKExtensionUIBase
 
     public override void establishAttributes()
     {
-        var nd = azw().nd;
-        nd.addString(ioTitle, "Title", "Title of the screen", cms().uiTitle ?? device?.Name ?? string.Empty, false, false);
-        nd.addBool(ioHome, "Home", "Show the home button", cms().hasHome);
-        nd.addBool(ioRoom, "Room", "Show the room button", cms().hasRoom);
-        nd.addBool(ioTileOnly, "Tile only", "Show the tile without a screen", cms().hasTileOnly);
-        nd.addBool(ioClick, "Click", "A click on the tile runs its action", cms().hasClick);
-        nd.addString(ioIconOpen, "Icon open", "Icon while open or idle", cms().iconOpen, false, true);
-        nd.addString(ioIconClose, "Icon closed", "Icon while closed or running", cms().iconClose, false, true);
+        var nd = getOwner().nd;
+        nd.addString(ioTitle, "Title", "Title of the screen", getSettings().uiTitle ?? device?.Name ?? string.Empty, false, false);
+        nd.addBool(ioHome, "Home", "Show the home button", getSettings().hasHome);
+        nd.addBool(ioRoom, "Room", "Show the room button", getSettings().hasRoom);
+        nd.addBool(ioTileOnly, "Tile only", "Show the tile without a screen", getSettings().hasTileOnly);
+        nd.addBool(ioClick, "Click", "A click on the tile runs its action", getSettings().hasClick);
+        nd.addString(ioIconOpen, "Icon open", "Icon while open or idle", getSettings().iconOpen, false, true);
+        nd.addString(ioIconClose, "Icon closed", "Icon while closed or running", getSettings().iconClose, false, true);
     }
 
     public override void retrieveAttributes()
     {
-        var nd = azw().nd;
-        cms().uiTitle = nd.getString(ioTitle);
-        cms().hasHome = nd.getBool(ioHome);
-        cms().hasRoom = nd.getBool(ioRoom);
-        cms().hasTileOnly = nd.getBool(ioTileOnly);
-        cms().hasClick = nd.getBool(ioClick);
-        cms().iconOpen = nd.getString(ioIconOpen) ?? string.Empty;
-        cms().iconClose = nd.getString(ioIconClose) ?? string.Empty;
+        var nd = getOwner().nd;
+        getSettings().uiTitle = nd.getString(ioTitle);
+        getSettings().hasHome = nd.getBool(ioHome);
+        getSettings().hasRoom = nd.getBool(ioRoom);
+        getSettings().hasTileOnly = nd.getBool(ioTileOnly);
+        getSettings().hasClick = nd.getBool(ioClick);
+        getSettings().iconOpen = nd.getString(ioIconOpen) ?? string.Empty;
+        getSettings().iconClose = nd.getString(ioIconClose) ?? string.Empty;
     }
 }

@@ -48,12 +48,12 @@ public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIBase where T : st
     public void establishAttributes(T value)
     {
         if (!hasSave) { return; }
-        azw().nd.addNumber(Id, Label, Units, Convert.ToInt64(value), Convert.ToInt64(minimum), Convert.ToInt64(maximum), false, false);
+        getOwner().nd.addNumber(Id, Label, Units, Convert.ToInt64(value), Convert.ToInt64(minimum), Convert.ToInt64(maximum), false, false);
     }
 
     public override void retrieveAttributes()
     {
-        if (hasSave && azw().nd.has(Id)) { Value = clamp((T)Convert.ChangeType(azw().nd.getLong(Id), typeof(T))); }
+        if (hasSave && getOwner().nd.has(Id)) { Value = clamp((T)Convert.ChangeType(getOwner().nd.getLong(Id), typeof(T))); }
     }
 
     public override void establishProperties()
@@ -65,7 +65,7 @@ public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIBase where T : st
     }
 
     public override void establishActions() =>
-        addSequenceAction<T>(caSet, hasSequence ? friendlyName(cmu(), Label) : null, "value", set, null, prRange);
+        addSequenceAction<T>(caSet, hasSequence ? friendlyName(getType(), Label) : null, "value", set, null, prRange);
 
     private void set(T value)
     {

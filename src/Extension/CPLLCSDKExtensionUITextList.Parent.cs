@@ -13,13 +13,13 @@ public partial class CPLLCSDKExtensionUITextList
 
     public CPLLCSDKExtensionUITextList(ICPLLCOwner owner, string type, int id, string item, int number = cRows) : base(owner, owner?.Settings, type, id)
     {
-        azx(Math.Max(1, number));
+        setSlotCount(Math.Max(1, number));
         Prefix = "textList";
         Item = item;
         Header = new CPLLCSDKExtensionUITextDisplay(owner, item, id, 1);
         Previous = new CPLLCSDKExtensionUIButton(owner, item, id + 1, new CPLLCSDKUIXButton { text = "Previous", uiText = "Previous", icon = "previous", noAttributes = true }) { hasSequence = false, hasEvent = false };
         Next = new CPLLCSDKExtensionUIButton(owner, item, id + 2, new CPLLCSDKUIXButton { text = "Next", uiText = "Next", icon = "next", noAttributes = true }) { hasSequence = false, hasEvent = false };
-        Rows = Enumerable.Range(0, azx()).Select(i => new CPLLCSDKExtensionUITextDisplay(owner, item, id + 10 + i, 1)).ToList();
+        Rows = Enumerable.Range(0, getSlotCount()).Select(i => new CPLLCSDKExtensionUITextDisplay(owner, item, id + 10 + i, 1)).ToList();
     }
 
     public string Item { get; }

@@ -38,7 +38,7 @@ public class CPLLCSDKExtensionUIToggleSwitch : CPLLCSDKExtensionUIBase
     }
 
     public override void establishActions() =>
-        addSequenceAction<bool>(caSet, hasSequence ? friendlyName(cmu(), label) : null, "value", set);
+        addSequenceAction<bool>(caSet, hasSequence ? friendlyName(getType(), label) : null, "value", set);
 
     private void set(bool on)
     {
