@@ -16,8 +16,8 @@ device.onCommand += (command, args) => Console.WriteLine($"hardware: {command}({
 
 var adapter = new CPLLCSDKDeviceLock(owner, device) { onConsole = line => Console.WriteLine("driver: " + line) };
 adapter.establishAttributes(values => adapter.RetrieveAttributes());
-Console.WriteLine("host: configuration items [" + string.Join(", ", owner.Configuration.Items) + "]");
-owner.Configuration.ApplyConfigurationItemValues(new Dictionary<string, object> { [CPLLCID.TESTING] = true });
+Console.WriteLine("host: configuration items [" + string.Join(", ", owner.ConfigurationController.Items) + "]");
+owner.ConfigurationController.ApplyConfigurationItemValues(new Dictionary<string, object> { [CPLLCID.TESTING] = true });
 adapter.establishProperties();
 adapter.Link();
 adapter.handleInitialization();

@@ -2,7 +2,7 @@ namespace SOLNOTEC.SDK;
 
 using SOLNOTEC.BaseClass;
 
-/// <summary>The configuration store behind owner.nd: the items of the page being built and the values the host applied.</summary>
+/// <summary>The configuration store behind owner.Configuration: the items of the page being built and the values the host applied.</summary>
 public class CPLLCConfiguration
 {
     /// <summary>One item of a configuration page; Kind is step, number, string or bool.</summary>

@@ -26,10 +26,10 @@ public class CPLLCIO : DriverEntity, ICPLLCOwner
     public Dictionary<string, SOLNOTECTypeDefinition> TypeDefinitions { get; } = new Dictionary<string, SOLNOTECTypeDefinition>();
 
     /// <summary>Configuration items and the values the host applied.</summary>
-    public CPLLCConfiguration nd { get; } = new CPLLCConfiguration();
+    public CPLLCConfiguration Configuration { get; } = new CPLLCConfiguration();
 
     /// <summary>The configuration page handed to the host by the last endExtension.</summary>
-    public DelegateDataDrivenConfigurationController Configuration { get; private set; }
+    public DelegateDataDrivenConfigurationController ConfigurationController { get; private set; }
 
     public DriverEntity Entity => this;
     public CPLLCIO Base => this;
@@ -50,30 +50,30 @@ public class CPLLCIO : DriverEntity, ICPLLCOwner
     public static DriverEntityAvailableValue CreateAvailableValue(object value, string label) => new DriverEntityAvailableValue(value, label);
 
     /// <summary>Starts collecting items for one configuration page.</summary>
-    public void beginExtension(bool hasUI = false, bool hasAdvanced = false) => nd.begin();
+    public void beginExtension(bool hasUI = false, bool hasAdvanced = false) => Configuration.begin();
 
     /// <summary>
     /// Hands the collected page to the host's configuration controller. Values the host applies
-    /// are stored in nd (and the standard prompts take effect) before func is called.
+    /// are stored in Configuration (and the standard prompts take effect) before func is called.
     /// </summary>
     public void endExtension(DelegateDataDrivenConfigurationController.ApplyConfigurationItemValuesFunc func)
     {
-        Configuration = new DelegateDataDrivenConfigurationController(nd.Items.Select(i => i.Key).ToList(), values =>
+        ConfigurationController = new DelegateDataDrivenConfigurationController(Configuration.Items.Select(i => i.Key).ToList(), values =>
         {
-            nd.apply(values);
-            if (nd.has(CPLLCID.TESTING)) { Settings.isTesting = nd.getBool(CPLLCID.TESTING); }
+            Configuration.apply(values);
+            if (Configuration.has(CPLLCID.TESTING)) { Settings.isTesting = Configuration.getBool(CPLLCID.TESTING); }
             func?.Invoke(values);
         });
     }
 
     /// <summary>The prompts every driver offers: console output for testing.</summary>
-    public void standardPromptsExtension() => nd.addBool(CPLLCID.TESTING, "Testing", "Write console output", Settings.isTesting);
+    public void standardPromptsExtension() => Configuration.addBool(CPLLCID.TESTING, "Testing", "Write console output", Settings.isTesting);
 
     /// <summary>Raises onPoll at the configured interval (seconds) until stopPolling.</summary>
     public void startPolling()
     {
         stopPolling();
-        long seconds = nd.has(CPLLCID.POLLING) ? nd.getLong(CPLLCID.POLLING) : CPLLCID.POLLING_DEFAULT;
+        long seconds = Configuration.has(CPLLCID.POLLING) ? Configuration.getLong(CPLLCID.POLLING) : CPLLCID.POLLING_DEFAULT;
         pollTimer = new SOLNOTECTimer(() => onPoll?.Invoke(), Math.Max(1, seconds), true, false);
     }
 

@@ -12,7 +12,7 @@ public interface ICPLLCOwner
     Dictionary<string, SOLNOTECAction> Actions { get; }
     Dictionary<string, SOLNOTECEvent> Events { get; }
     Dictionary<string, SOLNOTECTypeDefinition> TypeDefinitions { get; }
-    CPLLCConfiguration nd { get; }
+    CPLLCConfiguration Configuration { get; }
     DriverEntity Entity { get; }
     CPLLCIO Base { get; }
     bool isTesting { get; }

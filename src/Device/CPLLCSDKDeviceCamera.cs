@@ -126,8 +126,8 @@ namespace SOLNOTEC.SDK.Device {
                 // and endExtension receives the configuration function.
                 owner.beginExtension();
 
-                owner.nd.addStep("cpllcsdkdevicecamera:establish");
-                owner.nd.addPolling(device);
+                owner.Configuration.addStep("cpllcsdkdevicecamera:establish");
+                owner.Configuration.addPolling(device);
 
                 owner.endExtension(func);
 

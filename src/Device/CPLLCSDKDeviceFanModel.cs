@@ -180,8 +180,8 @@ namespace SOLNOTEC.SDK.Device
                 if (!this._device.hasPolling) return;
                 onConsole?.Invoke(string.Format("{0}: [{1}] Establish Polling: (testing: {2}, Model:{3}, ID:{4}, CPLLCIO:{5})", this.GetType().Name, this._device.Name, _owner.isTesting, this._device.Model, this._device.ID, _owner));
                 _owner.beginExtension(false, false);
-                _owner.nd.addStep("update.status");
-                _owner.nd.addPolling(_device);
+                _owner.Configuration.addStep("update.status");
+                _owner.Configuration.addPolling(_device);
                 _owner.endExtension(func);
             }
             catch (Exception ex)

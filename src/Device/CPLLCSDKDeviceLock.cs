@@ -142,7 +142,7 @@ namespace SOLNOTEC.SDK.Device
                 // The settings step is placed between beginExtension and endExtension so it
                 // belongs to this configuration extension, and func receives the result.
                 Owner.beginExtension(false, false);
-                Owner.nd.addStep("Lock Settings");
+                Owner.Configuration.addStep("Lock Settings");
                 Owner.standardPromptsExtension();
                 Owner.endExtension(func);
             } catch (Exception e) {

@@ -131,8 +131,8 @@ namespace SOLNOTEC.SDK.Device
 
                 onConsole?.Invoke(string.Format(ab.fr(-1208974053), ab.fr(-1208957269), coverDevice.Name, Owner.isTesting, coverDevice.Model, coverDevice.ID, Owner));
                 Owner.beginExtension(false, false);
-                Owner.nd.addStep(ab.fr(-1208973885));
-                Owner.nd.addPolling(coverDevice);
+                Owner.Configuration.addStep(ab.fr(-1208973885));
+                Owner.Configuration.addPolling(coverDevice);
                 Owner.endExtension(func);
             }
             catch (Exception e)

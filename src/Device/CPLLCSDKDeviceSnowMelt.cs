@@ -170,7 +170,7 @@ namespace SOLNOTEC.SDK.Device
 				{
 					// The melt group attribute is seeded with the device's current value and
 					// limits, each cast to int.
-					_owner.nd.addNumber(ioMeltGroup, "Melt Group", "Melt group number", (int)_device.meltGroup.value, (int)_device.meltGroup.min, (int)_device.meltGroup.max, false, false);
+					_owner.Configuration.addNumber(ioMeltGroup, "Melt Group", "Melt group number", (int)_device.meltGroup.value, (int)_device.meltGroup.min, (int)_device.meltGroup.max, false, false);
 				}
 				addAttributes?.Invoke();
 				_owner.endExtension(func);
@@ -197,7 +197,7 @@ namespace SOLNOTEC.SDK.Device
         private void retrieveMeltGroup()
         {
             if (!_device.hasMeltGroup) return;
-            var value = (int)_owner.nd.getLong(ioMeltGroup);
+            var value = (int)_owner.Configuration.getLong(ioMeltGroup);
             var meltGroup = _device.meltGroup;
             onConsole?.Invoke(string.Format("{0}.RetrieveAttributes() - {1} - meltGroup={2}, value={3}", "CPLLCSDKDevice", _device.Name, (object)value, (object)meltGroup.value));
             // Out-of-range stored values fall back to the device's current group. With min 1, max

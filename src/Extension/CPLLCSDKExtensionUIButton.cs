@@ -24,12 +24,12 @@ public class CPLLCSDKExtensionUIButton : CPLLCSDKExtensionUIBase
 
     public override void establishAttributes()
     {
-        if (hasAttributes) { getOwner().nd.addString(Id, friendlyName(getType(), Value.text), "Text shown on the button", Value.uiText, false, false); }
+        if (hasAttributes) { getOwner().Configuration.addString(Id, friendlyName(getType(), Value.text), "Text shown on the button", Value.uiText, false, false); }
     }
 
     public override void retrieveAttributes()
     {
-        if (hasAttributes) { Value.uiText = getOwner().nd.getString(Id) ?? Value.uiText; }
+        if (hasAttributes) { Value.uiText = getOwner().Configuration.getString(Id) ?? Value.uiText; }
     }
 
     public override void establishProperties()

@@ -23,9 +23,9 @@ public class CPLLCSDKExtensionUIEnableDisable : CPLLCSDKExtensionUIBase
 
     public override IEnumerable<CPLLCSDKExtensionUIBase> ChildElements { get { yield return toggle; } }
 
-    public override void establishAttributes() => getOwner().nd.addBool(Id, friendlyName(getType(), "Enabled"), "The screen starts enabled", State);
+    public override void establishAttributes() => getOwner().Configuration.addBool(Id, friendlyName(getType(), "Enabled"), "The screen starts enabled", State);
 
-    public override void retrieveAttributes() => setState(getOwner().nd.getBool(Id));
+    public override void retrieveAttributes() => setState(getOwner().Configuration.getBool(Id));
 
     public override void initializeUI()
     {

@@ -961,7 +961,7 @@ namespace SOLNOTEC.SDK.Extension
 			{
 				for (int i = 0; i < getSlotCount(); ++i)
 				{
-					getOwner().nd.addString(ioText(i), ioLabel(i), ab.fr(-1208996827), string.Empty, false, false);
+					getOwner().Configuration.addString(ioText(i), ioLabel(i), ab.fr(-1208996827), string.Empty, false, false);
 				}
 			}
 
@@ -992,7 +992,7 @@ namespace SOLNOTEC.SDK.Extension
 			List<DriverEntityAvailableValue> values = new List<DriverEntityAvailableValue>();
 			for (int i = 0; i < getSlotCount(); ++i)
 			{
-				string name = !fromDevice ? getOwner().nd.getString(ioText(i))?.Trim() ?? string.Empty : string.Empty;
+				string name = !fromDevice ? getOwner().Configuration.getString(ioText(i))?.Trim() ?? string.Empty : string.Empty;
 
 				if (name == string.Empty && defaultNames.TryGetValue(i, out string defaultName))
 				{

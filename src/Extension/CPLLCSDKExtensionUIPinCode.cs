@@ -37,14 +37,14 @@ public class CPLLCSDKExtensionUIPinCode : CPLLCSDKExtensionUIBase
 
     public override void establishAttributes()
     {
-        getOwner().nd.addString(ioPin, "PIN", "PIN that guards the screen of " + device?.Name + "; empty for none", pin, false, false);
-        getOwner().nd.addNumber(ioMinutes, "PIN minutes", "Minutes the screen stays unlocked", minutes, 1, 60, false, false);
+        getOwner().Configuration.addString(ioPin, "PIN", "PIN that guards the screen of " + device?.Name + "; empty for none", pin, false, false);
+        getOwner().Configuration.addNumber(ioMinutes, "PIN minutes", "Minutes the screen stays unlocked", minutes, 1, 60, false, false);
     }
 
     public override void retrieveAttributes()
     {
-        pin = getOwner().nd.getString(ioPin)?.Trim() ?? string.Empty;
-        minutes = Math.Max(1, getOwner().nd.getLong(ioMinutes));
+        pin = getOwner().Configuration.getString(ioPin)?.Trim() ?? string.Empty;
+        minutes = Math.Max(1, getOwner().Configuration.getLong(ioMinutes));
         setLocked(hasPinCode);
         updateUI();
     }

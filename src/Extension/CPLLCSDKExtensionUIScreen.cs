@@ -27,25 +27,25 @@ public class CPLLCSDKExtensionUIScreen : CPLLCSDKExtensionUIBase
 
     public override void establishAttributes()
     {
-        var nd = getOwner().nd;
-        nd.addString(ioTitle, "Title", "Title of the screen", getSettings().uiTitle ?? device?.Name ?? string.Empty, false, false);
-        nd.addBool(ioHome, "Home", "Show the home button", getSettings().hasHome);
-        nd.addBool(ioRoom, "Room", "Show the room button", getSettings().hasRoom);
-        nd.addBool(ioTileOnly, "Tile only", "Show the tile without a screen", getSettings().hasTileOnly);
-        nd.addBool(ioClick, "Click", "A click on the tile runs its action", getSettings().hasClick);
-        nd.addString(ioIconOpen, "Icon open", "Icon while open or idle", getSettings().iconOpen, false, true);
-        nd.addString(ioIconClose, "Icon closed", "Icon while closed or running", getSettings().iconClose, false, true);
+        var configuration = getOwner().Configuration;
+        configuration.addString(ioTitle, "Title", "Title of the screen", getSettings().uiTitle ?? device?.Name ?? string.Empty, false, false);
+        configuration.addBool(ioHome, "Home", "Show the home button", getSettings().hasHome);
+        configuration.addBool(ioRoom, "Room", "Show the room button", getSettings().hasRoom);
+        configuration.addBool(ioTileOnly, "Tile only", "Show the tile without a screen", getSettings().hasTileOnly);
+        configuration.addBool(ioClick, "Click", "A click on the tile runs its action", getSettings().hasClick);
+        configuration.addString(ioIconOpen, "Icon open", "Icon while open or idle", getSettings().iconOpen, false, true);
+        configuration.addString(ioIconClose, "Icon closed", "Icon while closed or running", getSettings().iconClose, false, true);
     }
 
     public override void retrieveAttributes()
     {
-        var nd = getOwner().nd;
-        getSettings().uiTitle = nd.getString(ioTitle);
-        getSettings().hasHome = nd.getBool(ioHome);
-        getSettings().hasRoom = nd.getBool(ioRoom);
-        getSettings().hasTileOnly = nd.getBool(ioTileOnly);
-        getSettings().hasClick = nd.getBool(ioClick);
-        getSettings().iconOpen = nd.getString(ioIconOpen) ?? string.Empty;
-        getSettings().iconClose = nd.getString(ioIconClose) ?? string.Empty;
+        var configuration = getOwner().Configuration;
+        getSettings().uiTitle = configuration.getString(ioTitle);
+        getSettings().hasHome = configuration.getBool(ioHome);
+        getSettings().hasRoom = configuration.getBool(ioRoom);
+        getSettings().hasTileOnly = configuration.getBool(ioTileOnly);
+        getSettings().hasClick = configuration.getBool(ioClick);
+        getSettings().iconOpen = configuration.getString(ioIconOpen) ?? string.Empty;
+        getSettings().iconClose = configuration.getString(ioIconClose) ?? string.Empty;
     }
 }

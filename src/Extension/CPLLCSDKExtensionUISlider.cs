@@ -48,12 +48,12 @@ public class CPLLCSDKExtensionUISlider<T> : CPLLCSDKExtensionUIBase where T : st
     public void establishAttributes(T value)
     {
         if (!hasSave) { return; }
-        getOwner().nd.addNumber(Id, Label, Units, Convert.ToInt64(value), Convert.ToInt64(minimum), Convert.ToInt64(maximum), false, false);
+        getOwner().Configuration.addNumber(Id, Label, Units, Convert.ToInt64(value), Convert.ToInt64(minimum), Convert.ToInt64(maximum), false, false);
     }
 
     public override void retrieveAttributes()
     {
-        if (hasSave && getOwner().nd.has(Id)) { Value = clamp((T)Convert.ChangeType(getOwner().nd.getLong(Id), typeof(T))); }
+        if (hasSave && getOwner().Configuration.has(Id)) { Value = clamp((T)Convert.ChangeType(getOwner().Configuration.getLong(Id), typeof(T))); }
     }
 
     public override void establishProperties()

@@ -37,7 +37,7 @@ internal sealed class Host
         Owner.Actions[action].Execute(parameters.ToDictionary(p => p.Name, p => new DriverEntityValue(p.Value)));
 
     public void Apply(params (string Key, object Value)[] values) =>
-        Owner.Configuration.ApplyConfigurationItemValues(values.ToDictionary(v => v.Key, v => v.Value));
+        Owner.ConfigurationController.ApplyConfigurationItemValues(values.ToDictionary(v => v.Key, v => v.Value));
 
     /// <summary>Makes a timer of the SDK's run out now, instead of after its minutes.</summary>
     public static void Expire(SOLNOTEC.Support.SOLNOTECTimer timer) =>

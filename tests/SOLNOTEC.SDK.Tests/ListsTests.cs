@@ -79,7 +79,7 @@ public class ListsTests
         mount.handleInitialization();
         host.Apply(("slider60", 45L), ("button70", "Holiday"));
         mount.handleInitialization();
-        Assert.Equal(new[] { "button70", "slider60" }, host.Owner.Configuration.Items);
+        Assert.Equal(new[] { "button70", "slider60" }, host.Owner.ConfigurationController.Items);
         Assert.Equal((45L, "Holiday"), (duration.Value, host["button70Text"]));
 
         host.Run("button40Press");

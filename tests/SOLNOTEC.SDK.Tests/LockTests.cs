@@ -53,7 +53,7 @@ public class LockTests
         var adapter = new CPLLCSDKDeviceLock(host.Owner, new SOLNOTECLockDevice { Name = "Back" }) { onConsole = console.Add };
         var testing = false;
         adapter.establishAttributes(values => testing = host.Owner.isTesting);
-        Assert.Equal(new[] { "Lock Settings", CPLLCID.TESTING }, host.Owner.Configuration.Items);
+        Assert.Equal(new[] { "Lock Settings", CPLLCID.TESTING }, host.Owner.ConfigurationController.Items);
         Assert.Empty(console);
         host.Apply((CPLLCID.TESTING, true));
         adapter.Dispose();

@@ -104,7 +104,7 @@ public class ShadeTests
         var adapter = new CPLLCSDKDeviceShade(host.Owner, device);
         var applied = false;
         adapter.establishAttributes(values => applied = true);
-        Assert.Contains(CPLLCID.POLLING, host.Owner.Configuration.Items);
+        Assert.Contains(CPLLCID.POLLING, host.Owner.ConfigurationController.Items);
         host.Apply((CPLLCID.POLLING, 1L));
         Assert.True(applied);
 
@@ -116,7 +116,7 @@ public class ShadeTests
 
         var withoutPolling = new Host();
         new CPLLCSDKDeviceShade(withoutPolling.Owner, new SOLNOTECCoverDevice()).establishAttributes(values => { });
-        Assert.Null(withoutPolling.Owner.Configuration);
+        Assert.Null(withoutPolling.Owner.ConfigurationController);
     }
 
     [Fact]
