@@ -60,8 +60,8 @@ namespace SOLNOTEC.SDK.Device
 				_uiScreen = new CPLLCSDKExtensionUIScreen(_owner, _device, _settings, 10);
 				_uiPinCode = new CPLLCSDKExtensionUIPinCode(_owner, _device, _settings, 20);
 				_uiTextDisplay = new CPLLCSDKExtensionUITextDisplay(_owner, "uiMainDisplay", 30, 2);
-				_buttonUpdateMelt = createButton(40, "UPDATE MELT", CPLLCSDKUIX.uiIcons(_cnw.update));
-				_buttonResetMelt = createButton(41, "RESET MELT", CPLLCSDKUIX.uiIcons(_cnw.reset));
+				_buttonUpdateMelt = createButton(40, "UPDATE MELT", CPLLCSDKUIX.uiIcons(eIconType.update));
+				_buttonResetMelt = createButton(41, "RESET MELT", CPLLCSDKUIX.uiIcons(eIconType.reset));
 			}
 			catch (Exception ex)
 			{

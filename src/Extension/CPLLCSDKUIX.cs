@@ -47,7 +47,7 @@ public static class CPLLCSDKUIX
     /// <summary>The form a disabled screen shows, following the given property.</summary>
     public static string uiEnableDisable(string property) => uiElement(cPageIndent, "enableDisable", ("property", property));
 
-    public static string uiIcons(_cnw icon) => icon.ToString();
+    public static string uiIcons(eIconType icon) => icon.ToString();
 
     public static string uiRemoveSpaces(string text) => string.Concat(text.Where(c => !char.IsWhiteSpace(c)));
 }
