@@ -67,28 +67,28 @@ namespace SOLNOTEC.SDK.Device
 		/// <summary>
 		/// Wait until after Link has been execute before decided to do initialization
 		/// </summary>
-		private bool _link;
+		private bool _linked;
 		#endregion
 
 		#region Initialized Property
 		/// <summary>
 		/// Wait until after establishProperty has been execute before decided to do initialization
 		/// </summary>
-		private bool _property;
+		private bool _propertiesEstablished;
 		#endregion
 
 		#region Initialized Action
 		/// <summary>
 		/// Wait until after establishAction has been execute before decided to do initialization
 		/// </summary>
-		private bool _action;
+		private bool _actionsEstablished;
 		#endregion
 
 		#region Initialized Attribute
 		/// <summary>
 		/// Wait until after RetrieveAttributes has been executed before decided to do initialization
 		/// </summary>
-		private bool _attribute;
+		private bool _attributesRetrieved;
 		#endregion
 
 		#region onConsole
@@ -182,7 +182,7 @@ namespace SOLNOTEC.SDK.Device
 
 		#region getNavigation
 		/// <summary>
-		/// Page names are one-based, e.g. index 0 gives the format filled with 1; getDevice follows
+		/// Page names are one-based, e.g. index 0 gives the format filled with 1; getDeviceProperty follows
 		/// the same numbering so page and device property stay paired.
 		/// </summary>
 		private static String getNavigation(int i)
@@ -190,7 +190,7 @@ namespace SOLNOTEC.SDK.Device
 			return string.Format(ab.fr(-1208943846), ( i + 1 ));
 		}
 
-		private static String getDevice(int i)
+		private static String getDeviceProperty(int i)
 		{
 			return string.Format(ab.fr(-1208943639), ( i + 1 ));
 		}
@@ -206,16 +206,16 @@ namespace SOLNOTEC.SDK.Device
 			_screen?.Dispose();
 			_pinCode?.Dispose();
 			//
-			foreach ( var series in _pagesStatusButton )
+			foreach ( var button in _pagesStatusButton )
 			{
-				( series as ICPLLCExtension ).Dispose();
+				button.Dispose();
 			}
 			//
 			lock ( _controls )
 			{
 				foreach ( var item in _controls )
 				{
-					( ( item._hvacExtension ) as ICPLLCExtension).Dispose();
+					item._hvacExtension.Dispose();
 				}
 				_controls.Clear();
 			}
@@ -243,8 +243,8 @@ namespace SOLNOTEC.SDK.Device
 				//
 				foreach ( var item in _pagesStatusButton )
 				{
-					(item as ICPLLCExtension).onConsole = _onConsole;
-					(item as ICPLLCExtension).onException = this.onException;
+					item.onConsole = _onConsole;
+					item.onException = this.onException;
 					//
 					item.onButtonPressed = this.onButtonPressed;
 				}
@@ -257,7 +257,7 @@ namespace SOLNOTEC.SDK.Device
 					}
 				}
 				//
-				_link = true;
+				_linked = true;
 			}
 			catch ( Exception ex )
 			{
@@ -269,16 +269,16 @@ namespace SOLNOTEC.SDK.Device
 		/// <summary>
 		/// Add dynamic device extension hvac to owner extensions (user interface)
 		/// </summary>
-		/// <param name="tList"></param>
-		private void addLink(CPLLCSDKDeviceHVACOverviewData tList)
+		/// <param name="tEntry"></param>
+		private void addLink(CPLLCSDKDeviceHVACOverviewData tEntry)
 		{
-			onConsole?.Invoke(ab.fr(-1208943713) + tList._baseDevice.Name);
+			onConsole?.Invoke(ab.fr(-1208943713) + tEntry._baseDevice.Name);
 
-			tList._hvacExtension.onConsole = _onConsole;
-			tList._hvacExtension.onException = this.onException;
-			tList._hvacExtension.onButtonPressed = this.onButtonPressed;
-			tList._hvacExtension.onStateChanged = this.onStateChanged;
-			tList._hvacExtension.Link(_settings.isTesting);
+			tEntry._hvacExtension.onConsole = _onConsole;
+			tEntry._hvacExtension.onException = this.onException;
+			tEntry._hvacExtension.onButtonPressed = this.onButtonPressed;
+			tEntry._hvacExtension.onStateChanged = this.onStateChanged;
+			tEntry._hvacExtension.Link(_settings.isTesting);
 		}
 		#endregion
 
@@ -295,7 +295,7 @@ namespace SOLNOTEC.SDK.Device
 				//
 				if ( device == null ) { return false; }
 				//
-				CPLLCSDKDeviceHVACOverviewData tList;
+				CPLLCSDKDeviceHVACOverviewData tEntry;
 				int tIndex;
 				//
 				#region NEW
@@ -325,31 +325,31 @@ namespace SOLNOTEC.SDK.Device
 						inOverview = true
 					};
 					//
-					tList = new CPLLCSDKDeviceHVACOverviewData()
+					tEntry = new CPLLCSDKDeviceHVACOverviewData()
 					{
 						_baseDevice = device,
 						_hvacExtension = new CPLLCSDKExtensionUIHVAC(_driver, device, tSettings, 1000 + (tIndex * 100), false)
 					};
 					//
-					_controls.Add(tList);
+					_controls.Add(tEntry);
 				}
 				#endregion
 				//
-				if ( _link ) { addLink(tList); }
+				if ( _linked ) { addLink(tEntry); }
 				// Each phase that already ran before this device was added is replayed for it
 				// alone, in the same order the owner runs them, so a late device ends up in the
 				// same state as one added before startup.
-				if ( _property ) { addProperty(tIndex, tList); }
-				if ( _action ) { tList._hvacExtension.establishActions(); }
-				if ( _attribute ) { tList._hvacExtension.retrieveAttributes(); }
+				if ( _propertiesEstablished ) { addProperty(tIndex, tEntry); }
+				if ( _actionsEstablished ) { tEntry._hvacExtension.establishActions(); }
+				if ( _attributesRetrieved ) { tEntry._hvacExtension.retrieveAttributes(); }
 				//
 				if ( _driver.isInitialized )
 				{
-					tList._hvacExtension.initializeUI();
+					tEntry._hvacExtension.initializeUI();
 					//
 					enableDisableUI(true);
 					//
-					updateUI(tList);
+					updateUI(tEntry);
 					//
 					updateUIStatusButton();
 				}
@@ -382,13 +382,13 @@ namespace SOLNOTEC.SDK.Device
 		/// <summary>
 		/// Find the user interface by item as parameter
 		/// </summary>
-		/// <param name="tList"></param>
+		/// <param name="tEntry"></param>
 		/// <returns></returns>
-		private int find(CPLLCSDKDeviceHVACOverviewData tList)
+		private int find(CPLLCSDKDeviceHVACOverviewData tEntry)
 		{
 			lock ( _controls )
 			{
-				return _controls.IndexOf(tList);
+				return _controls.IndexOf(tEntry);
 			}
 		}
 		#endregion
@@ -451,7 +451,7 @@ namespace SOLNOTEC.SDK.Device
 				}
 			}
 			//
-			_attribute = true;
+			_attributesRetrieved = true;
 			//
 			enableDisableUI(true);
 		}
@@ -480,11 +480,11 @@ namespace SOLNOTEC.SDK.Device
 				//
 				foreach ( var item in _pagesStatusButton )
 				{
-					( ( item as CPLLCSDKExtensionUIStatusButton ) as ICPLLCExtension).establishProperties();
+					item.establishProperties();
 				}
 				#endregion
 				//
-				_property = true;
+				_propertiesEstablished = true;
 				//
 				List<CPLLCSDKDeviceHVACOverviewData> tList;
 				//
@@ -512,15 +512,15 @@ namespace SOLNOTEC.SDK.Device
 		/// Add dynamic static extension hvac to owner properties (user interface)
 		/// </summary>
 		/// <param name="i"></param>
-		/// <param name="tList"></param>
-		private void addProperty(int i, CPLLCSDKDeviceHVACOverviewData tList)
+		/// <param name="tEntry"></param>
+		private void addProperty(int i, CPLLCSDKDeviceHVACOverviewData tEntry)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208944257), ab.fr(-1208943676), i, tList._baseDevice.Name));
+			onConsole?.Invoke(string.Format(ab.fr(-1208944257), ab.fr(-1208943676), i, tEntry._baseDevice.Name));
 			//
-			_driver.Properties[getDevice(i)] = new SOLNOTECProperty<string>(_driver, getDevice(i), null, null, null, null, false, true, false, null, null) { Value = tList._baseDevice.Name };
+			_driver.Properties[getDeviceProperty(i)] = new SOLNOTECProperty<string>(_driver, getDeviceProperty(i), null, null, null, null, false, true, false, null, null) { Value = tEntry._baseDevice.Name };
 			_driver.Properties[CPLLCSDKUIX.uiPageSubTitle(getNavigation(i))] = new SOLNOTECProperty<string>(_driver, CPLLCSDKUIX.uiPageSubTitle(getNavigation(i)), null, null, null, null, false, true, false, null, null) { Value = string.Empty };
 
-            tList._hvacExtension.establishProperties();
+            tEntry._hvacExtension.establishProperties();
 		}
 		#endregion
 
@@ -534,12 +534,12 @@ namespace SOLNOTEC.SDK.Device
 			//
 			_pinCode.establishActions();
 			//
-			foreach ( var series in _pagesStatusButton )
+			foreach ( var button in _pagesStatusButton )
 			{
-				( ( series as CPLLCSDKExtensionUIStatusButton ) as ICPLLCExtension).establishActions();
+				button.establishActions();
 			}
 			//
-			_action = true;
+			_actionsEstablished = true;
 			//
 			lock ( _controls )
 			{
@@ -600,7 +600,6 @@ namespace SOLNOTEC.SDK.Device
 		{
 			onConsole?.Invoke(string.Format(ab.fr(-1208949127), ab.fr(-1208943676), _settings.hasHome, _settings.hasRoom, _settings.hasClick, _settings.hasPin));
 			//
-			int i;
 			List<CPLLCSDKDeviceHVACOverviewData> tList;
 			//
 			lock ( _controls )
@@ -609,22 +608,22 @@ namespace SOLNOTEC.SDK.Device
 			}
 			//
 			#region HVAC && Status Button
-			StringBuilder _hvacButton = new StringBuilder();
+			StringBuilder tButtons = new StringBuilder();
 			// Only as many buttons and pages as listed devices are emitted; unused slots stay out
 			// of the layout.
-			for ( i = 0; i < tList.Count; i++ )
+			for ( int i = 0; i < tList.Count; i++ )
 			{
 				// A single device is drawn at width 12 without a group; two or more go in a titled
 				// group at width 15.
-				_hvacButton.Append(_pagesStatusButton[i].createUI(tList.Count > 1 ? 15 : 12));
+				tButtons.Append(_pagesStatusButton[i].createUI(tList.Count > 1 ? 15 : 12));
 			}
 			#endregion
 
 			#region Status Button && HVAC
 			StringBuilder tPages = new StringBuilder();
-			for ( i = 0; i < tList.Count; i++ )
+			for ( int i = 0; i < tList.Count; i++ )
 			{
-				tPages.Append(CPLLCSDKUIX.uiPageBegin(getNavigation(i), ab.fr(-1208949204) + getDevice(i) + ab.fr(-1208949212), null));
+				tPages.Append(CPLLCSDKUIX.uiPageBegin(getNavigation(i), ab.fr(-1208949204) + getDeviceProperty(i) + ab.fr(-1208949212), null));
 				tPages.Append(CPLLCSDKUIX.uiControlGroupBegin(12));
 				tPages.Append(tList[i]._hvacExtension.createUI(15));
 				tPages.Append(CPLLCSDKUIX.uiControlGroupEnd(12));
@@ -637,7 +636,7 @@ namespace SOLNOTEC.SDK.Device
 				CPLLCSDKUIX.uiHeader(_settings.hasHome, _settings.hasRoom, _settings.hasClick, _settings.hasTileOnly, _settings.hasPin),
 				CPLLCSDKUIX.uiPageBegin(ab.fr(-1208969118), true),
 				_pinCode.createUI(15),
-				tList.Count <= 1 ? _hvacButton.ToString() : CPLLCSDKUIX.uiControlGroupBegin(ab.fr(-1208969099), 12) + _hvacButton + CPLLCSDKUIX.uiControlGroupEnd(12),
+				tList.Count <= 1 ? tButtons.ToString() : CPLLCSDKUIX.uiControlGroupBegin(ab.fr(-1208969099), 12) + tButtons + CPLLCSDKUIX.uiControlGroupEnd(12),
 				CPLLCSDKUIX.uiPageEnd(),
 				tPages.ToString(),
 				CPLLCSDKUIX.uiFooter(string.Empty));
@@ -656,9 +655,9 @@ namespace SOLNOTEC.SDK.Device
 			{
 				onConsole?.Invoke(ab.fr(-1208949188) + device?.ID);
 				//
-				CPLLCSDKDeviceHVACOverviewData tList = find(device);
+				CPLLCSDKDeviceHVACOverviewData tEntry = find(device);
 				//
-				if ( tList == null || _driver.Base._hasError || _driver.initializing || !_driver.isLicensed ) { return; }
+				if ( tEntry == null || _driver.Base._hasError || _driver.initializing || !_driver.isLicensed ) { return; }
 				//
 				if ( !_driver.isInitialized )
 				{
@@ -669,12 +668,12 @@ namespace SOLNOTEC.SDK.Device
 				//
 				if ( _settings.isDevice )
 				{
-					tList._hvacExtension.updateDeviceValues();
+					tEntry._hvacExtension.updateDeviceValues();
 				}
 				//
-				tList._hvacExtension.updateUI(true, true);
+				tEntry._hvacExtension.updateUI(true, true);
 				//
-				updateUI(tList);
+				updateUI(tEntry);
 			}
 			catch ( Exception ex )
 			{
@@ -709,7 +708,7 @@ namespace SOLNOTEC.SDK.Device
 				//
 				foreach ( var item in _pagesStatusButton )
 				{
-					( item as ICPLLCExtension ).initializeUI();
+					item.initializeUI();
 				}
 				//
 				lock ( _controls )
@@ -778,18 +777,18 @@ namespace SOLNOTEC.SDK.Device
 		/// <summary>
 		/// Update the status button based on list object
 		/// </summary>
-		/// <param name="tList"></param>
-		private void updateUI(CPLLCSDKDeviceHVACOverviewData tList)
+		/// <param name="tEntry"></param>
+		private void updateUI(CPLLCSDKDeviceHVACOverviewData tEntry)
 		{
 			// An entry no longer in the list, e.g. after Dispose, is skipped so no status button
 			// is indexed by -1.
-			int tIndex = find(tList);
+			int tIndex = find(tEntry);
 			if ( tIndex < 0 ) { return; }
 			//
-			onConsole?.Invoke(string.Format(ab.fr(-1208948924), ab.fr(-1208943676), tIndex, tList._baseDevice.Name));
+			onConsole?.Invoke(string.Format(ab.fr(-1208948924), ab.fr(-1208943676), tIndex, tEntry._baseDevice.Name));
 			//
 			
-			_pagesStatusButton[tIndex].updateUI(tList._baseDevice.Name, tList._hvacExtension.getLabel(), tList._hvacExtension.getIcon(), ab.fr(-1208943864), true, true);
+			_pagesStatusButton[tIndex].updateUI(tEntry._baseDevice.Name, tEntry._hvacExtension.getLabel(), tEntry._hvacExtension.getIcon(), ab.fr(-1208943864), true, true);
 		}
 
 		/// <summary>
