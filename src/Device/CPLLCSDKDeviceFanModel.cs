@@ -429,7 +429,7 @@ namespace SOLNOTEC.SDK.Device
             if (!_owner.isLicensed) return;
             try
             {
-                using (var batch = _owner.Entity.PropertyChangeTracker.StartBatchedUpdate(suppressImmediateUpdate: false))
+                using (_owner.Entity.PropertyChangeTracker.StartBatchedUpdate(suppressImmediateUpdate: false))
                 {
                     ((SOLNOTECProperty<bool>)_owner.Properties[CPLLCID.AVAILABLE]).Value = _device.isAvailable;
                     // Returning here still disposes the batch. Only `AVAILABLE` is refreshed, and

@@ -279,7 +279,7 @@ namespace SOLNOTEC.SDK.Device
 
             transitionTimer = new SOLNOTECTimer
             (
-                new SOLNOTECTimer.onElapsed(transitionFinished), duration, false, true
+                transitionFinished, duration, false, true
             );
         }
 
@@ -324,9 +324,9 @@ namespace SOLNOTEC.SDK.Device
             if (!hasPosition)
                 return;
 
-            var value = ((SOLNOTECProperty<LevelTransition>)Owner.Properties["positionTransition"]);
-            if (value.Value != null)
-                value.Value = null;
+            var positionTransition = (SOLNOTECProperty<LevelTransition>)Owner.Properties["positionTransition"];
+            if (positionTransition.Value != null)
+                positionTransition.Value = null;
         }
 
         private void establishPositionUI()
@@ -334,7 +334,7 @@ namespace SOLNOTEC.SDK.Device
             onConsole?.Invoke($"{ab.fr(-1208957263)}{coverDevice.Name}{ab.fr(-1208957939)}");
             // The relative range is 1/100 = 0.01, a one-percent step. shadePosition and the
             // moveToPosition parameter subscribe to it by the name "transition".
-            Owner.Properties["transition"] = new SOLNOTECProperty<DriverEntityValueRelativeRange>(Owner, "transition") { Value = new DriverEntityValueRelativeRange(new Double?(1.0 / 100.0)) };
+            Owner.Properties["transition"] = new SOLNOTECProperty<DriverEntityValueRelativeRange>(Owner, "transition") { Value = new DriverEntityValueRelativeRange(1.0 / 100.0) };
             Owner.Properties["shadePosition"] = new SOLNOTECProperty<Double>(Owner, "shadePosition", null, null, null, null, false, true, false, null, "transition");
             Owner.Properties["shadeOpen"] = new SOLNOTECProperty<Boolean>(Owner, "shadeOpen");
             Owner.Properties["shadeClose"] = new SOLNOTECProperty<Boolean>(Owner, "shadeClose");
@@ -491,15 +491,15 @@ namespace SOLNOTEC.SDK.Device
         }
 
         #region Actions
-        private void buttonOpenExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonOpenExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             movePosition(1.0);
         }
-        private void buttonCloseExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonCloseExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             movePosition(0.0);
         }
-        private void buttonStopExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonStopExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             moveStop();
         }
@@ -528,20 +528,20 @@ namespace SOLNOTEC.SDK.Device
             }
         }
 
-        private void buttonTiltOpenExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonTiltOpenExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             onConsole?.Invoke($"{ab.fr(-1208957263)}{coverDevice.Name}{ab.fr(-1208958228)}");
             // Tilt commands go only to a real device. The simulation has no tilt state.
             if (hasLicensedDevice() && Settings.isDevice)
                 coverDevice.setTiltOpen();
         }
-        private void buttonTiltCloseExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonTiltCloseExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             onConsole?.Invoke($"{ab.fr(-1208957263)}{coverDevice.Name}{ab.fr(-1208958257)}");
             if (hasLicensedDevice() && Settings.isDevice)
                 coverDevice.setTiltClose();
         }
-        private void buttonTiltStopExecuted(String id, IDictionary<String, DriverEntityValue> value)
+        private void buttonTiltStopExecuted(String id, IDictionary<String, DriverEntityValue> parameters)
         {
             onConsole?.Invoke($"{ab.fr(-1208957263)}{coverDevice.Name}{ab.fr(-1208958289)}");
             if (hasLicensedDevice() && Settings.isDevice)
