@@ -198,38 +198,38 @@ namespace SOLNOTEC.SDK.Device {
         /// the move is sent now and every 250 ms until Stop. Stop also cancels the repeat before
         /// sending.
         /// </summary>
-        private void createMove(SOLNOTECCameraMove move, string suffix, double min, double max) {
+        private void createMove(SOLNOTECCameraMove move, string command, double panSpeed, double tiltSpeed) {
 
-            onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: createMove: move={move}, suffix={suffix}, min={min}, max={max}");
+            onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: createMove: move={move}, command={command}, panSpeed={panSpeed}, tiltSpeed={tiltSpeed}");
 
             if (!isAllowed) { return; }
 
-            if (suffix == "Stop") {
+            if (command == "Stop") {
                 timerRepeat?.Dispose();
-                device.setMove(move, min, max);
+                device.setMove(move, panSpeed, tiltSpeed);
                 return;
             }
 
-            if (suffix == "Start") {
+            if (command == "Start") {
                 timerRepeat?.Dispose();
                 if (device.hasStep) {
-                    device.setStep(move, min, max);
+                    device.setStep(move, panSpeed, tiltSpeed);
                     return;
                 }
-                device.setMove(move, min, max);
+                device.setMove(move, panSpeed, tiltSpeed);
                 timerRepeat = new SOLNOTECTimer(
-                        () => { device.setMove(move, min, max); },
+                        () => { device.setMove(move, panSpeed, tiltSpeed); },
                         250,
                         false,
                         true);
                 return;
             }
-            if (suffix == "Pulse") {
+            if (command == "Pulse") {
                 device.setMoveStop(move);
             }
 
         }
-        private void createUI(string name, SOLNOTECCameraMove move, string suffix, bool pair) {
+        private void createUI(string name, SOLNOTECCameraMove move, string stepProperty, bool pair) {
 
             onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: createUI: {name}");
 
@@ -242,8 +242,8 @@ namespace SOLNOTEC.SDK.Device {
             if (pair) {
                 owner.Actions[name].AddParameter<double>("speed_pan", null, "PanStep", null, true, true, null, null);
                 owner.Actions[name].AddParameter<double>("speed_tilt", null, "TiltStep", null, true, true, null, null);
-            } else if (suffix != null) {
-                owner.Actions[name].AddParameter<double>("speed", null, suffix, null, true, true, null, null);
+            } else if (stepProperty != null) {
+                owner.Actions[name].AddParameter<double>("speed", null, stepProperty, null, true, true, null, null);
             }
 
             owner.Actions[name].Create();
@@ -323,7 +323,7 @@ namespace SOLNOTEC.SDK.Device {
 
             // Case-insensitive parse. An empty or unknown name gives null rather than an
             // exception.
-            return Enum.TryParse(encoding, ignoreCase: true, out MediaStreamEncoding returned) ? (MediaStreamEncoding?) returned : null;
+            return Enum.TryParse(encoding, ignoreCase: true, out MediaStreamEncoding returned) ? returned : null;
 
         }
         private void updateStreams() {
@@ -713,8 +713,8 @@ namespace SOLNOTEC.SDK.Device {
                 var pan = SOLNOTECAction.getDoubleNull(v, "pan");
                 var tilt = SOLNOTECAction.getDoubleNull(v, "tilt");
                 // A missing speed defaults to 0.5.
-                var panStep = SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0.5;
-                var tiltStep = SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0.5;
+                var panSpeed = SOLNOTECAction.getDoubleNull(v, "speed_pan") ?? 0.5;
+                var tiltSpeed = SOLNOTECAction.getDoubleNull(v, "speed_tilt") ?? 0.5;
 
                 onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: Camera.executeOrientation: action=Orientation, pan={SOLNOTECAction.getDoubleDisplay(pan)}, tilt={SOLNOTECAction.getDoubleDisplay(tilt)}, isAllowed={isAllowed}");
 
@@ -732,7 +732,7 @@ namespace SOLNOTEC.SDK.Device {
                 // without waiting for a poll.
                 if (pan != null) { device.pan.value = pan.Value; }
                 if (tilt != null) { device.tilt.value = tilt.Value; }
-                device.setOrientation(pan, tilt, panStep, tiltStep);
+                device.setOrientation(pan, tilt, panSpeed, tiltSpeed);
 
                 Update();
 
@@ -747,15 +747,15 @@ namespace SOLNOTEC.SDK.Device {
                 // The value is clamped to the zoom range before any other check. For example, with
                 // range 0..10 a request of 12 becomes 10.
                 var value = Math.Max(device.zoom.min, Math.Min(device.zoom.max, SOLNOTECAction.getDouble(v, "value")));
-                var step = SOLNOTECAction.getDoubleNull(v, "speed");
+                var speed = SOLNOTECAction.getDoubleNull(v, "speed");
 
-                onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: Camera.executeZoom: action=Zoom, value={value}, step={SOLNOTECAction.getDoubleDisplay(step)}, isAllowed={isAllowed}");
+                onConsole?.Invoke($"{RuntimeMetadata.Prefix} {device.Name}: Camera.executeZoom: action=Zoom, value={value}, step={SOLNOTECAction.getDoubleDisplay(speed)}, isAllowed={isAllowed}");
 
                 if (!isAllowed) { return; }
 
                 // Stored locally first so Update reports the new zoom immediately.
                 device.zoom.value = value;
-                device.setZoom(value, step);
+                device.setZoom(value, speed);
 
                 Update();
 

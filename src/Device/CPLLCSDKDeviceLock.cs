@@ -59,8 +59,8 @@ namespace SOLNOTEC.SDK.Device
             syncTimer?.Dispose();
             syncTimer = new SOLNOTECTimer(Update, 250, false, true);
         }
-        private void syncStatus(bool b) {
-            onConsole?.Invoke($"[{tag}] [{Device.Name}] Status syncronization requested [locked={b}, last={lastLocked}, beaming={wasBeaming}].");
+        private void syncStatus(bool locked) {
+            onConsole?.Invoke($"[{tag}] [{Device.Name}] Status syncronization requested [locked={locked}, last={lastLocked}, beaming={wasBeaming}].");
             // The flag is read and cleared in one step so a beaming mark is used by exactly one
             // sync, even when tracking is off and the method returns early.
             var didBeaming = wasBeaming;
@@ -69,24 +69,24 @@ namespace SOLNOTEC.SDK.Device
             // Without a pending command, an unchanged state raises no event, so periodic Updates
             // do not repeat the same lock event. lastLocked starts as null, so the first sync
             // always reports.
-            if (!didBeaming && b == lastLocked) { return; }
-            lastLocked = b;
-            // Example: with b=true and didBeaming=true the event is LockedRemotely; with
-            // b=false and didBeaming=false it is Unlocked.
-            var i = (b) ? 
+            if (!didBeaming && locked == lastLocked) { return; }
+            lastLocked = locked;
+            // Example: with locked=true and didBeaming=true the event is LockedRemotely; with
+            // locked=false and didBeaming=false it is Unlocked.
+            var eventType = (locked) ? 
                 (didBeaming) ? LockEventType.LockedRemotely : LockEventType.Locked :
                 (didBeaming) ? LockEventType.UnlockedRemotely : LockEventType.Unlocked;
-            Owner.Properties[P.LockEvent].Value = new LockEvent(i);
+            Owner.Properties[P.LockEvent].Value = new LockEvent(eventType);
         }
         private bool canManipulate() {
             // The cast assumes the Manipulation property has been created with a bool value, so
             // establishProperties must run before any action can be handled.
             return Owner.isLicensed && (bool)Owner.Properties[P.Manipulation].Value;
         }
-        private static DriverEntityValueRange toRange(SOLNOTECRange a) {
+        private static DriverEntityValueRange toRange(SOLNOTECRange range) {
             // A step below 1 is raised to 1 so the published range never has a zero or negative
             // step; for example min 0, max 10, step 0 gives the range 0..10 in steps of 1.
-            return new DriverEntityValueRange((long)a.min, (long)a.max, (long)Math.Max(1, a.step));
+            return new DriverEntityValueRange((long)range.min, (long)range.max, (long)Math.Max(1, range.step));
         }
         private static long clamp(long v, SOLNOTECRange r) {
             // Example: with range 5..60, a request of 2 becomes 5 and a request of 90 becomes 60.
@@ -337,7 +337,7 @@ namespace SOLNOTEC.SDK.Device
                 onException?.Invoke("[" + Device.Name + "] Exception during cycling.", e);
             }
         }
-        private void lockAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void lockAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'lock' called.");
             // The return code is set before the check so the controller always gets a result,
             // whether or not the command runs.
@@ -348,16 +348,16 @@ namespace SOLNOTEC.SDK.Device
             // event are reported.
             queueSync();
         }
-        private void unlockAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void unlockAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'unlock' called.");
             Owner.Actions[A.unlockState].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.setUnlock();
             queueSync();
         }
-        private void autoLockAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void autoLockAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'autoLock' called.");
-            bool on = SOLNOTECAction.getBool(f, D.on);
+            bool on = SOLNOTECAction.getBool(parameters, D.on);
             Owner.Actions[A.AutoLockEnabled].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.autoLockEnabled = on;
@@ -366,38 +366,38 @@ namespace SOLNOTEC.SDK.Device
             Device.setAutoLock(on);
             syncDevice();
         }
-        private void autoLockDelayAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void autoLockDelayAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'autoLockDelay' called.");
             // The request is clamped to the device range before the permission check; a rejected
             // request changes nothing.
-            long delay = clamp(SOLNOTECAction.getLong(f, D.delay), Device.autoLockDelay);
+            long delay = clamp(SOLNOTECAction.getLong(parameters, D.delay), Device.autoLockDelay);
             Owner.Actions[A.AutoLockDelay].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.autoLockDelay.value = delay;
             Device.setAutoLockDelay(delay);
             syncDevice();
         }
-        private void privacyModeAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void privacyModeAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'privacyMode' called.");
-            bool on = SOLNOTECAction.getBool(f, D.on);
+            bool on = SOLNOTECAction.getBool(parameters, D.on);
             Owner.Actions[A.PrivacyModeEnabled].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.privacyModeEnabled = on;
             Device.setPrivacyMode(on);
             syncDevice();
         }
-        private void wrongPinCodeLimitAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void wrongPinCodeLimitAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'pinCodesEnabled' called.");
-            var attempts = clamp(SOLNOTECAction.getLong(f, D.attempts), Device.wrongPinCodeLimit);
+            var attempts = clamp(SOLNOTECAction.getLong(parameters, D.attempts), Device.wrongPinCodeLimit);
             Owner.Actions[A.WrongPinCodeLimit].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.wrongPinCodeLimit.value = attempts;
             Device.setWrongPinCodeLimit(attempts);
             syncDevice();
         }
-        private void volumeAction(string s, IDictionary<string, DriverEntityValue> f) {
+        private void volumeAction(string id, IDictionary<string, DriverEntityValue> parameters) {
             onConsole?.Invoke("[" + Device.Name + "] Action 'volume' called.");
-            long volume = clamp(SOLNOTECAction.getLong(f, D.volume), Device.volume);
+            long volume = clamp(SOLNOTECAction.getLong(parameters, D.volume), Device.volume);
             Owner.Actions[A.BeepVolume].returnedValue = (canManipulate() ? LockErrorCode.None : LockErrorCode.Other);
             if (!canManipulate()) { return; }
             Device.volume.value = volume;
