@@ -125,13 +125,13 @@ namespace SOLNOTEC.SDK.Device
         private List<CPLLCSDKExtensionUIButton> _quickButtons = new List<CPLLCSDKExtensionUIButton>();
 
 
-        private SOLNOTECShowerMode mode
+        private SOLNOTECShowerMode lastMode
         {
-            get => _mode;
-            set => _mode = value;
+            get => _lastMode;
+            set => _lastMode = value;
         }
 
-        private SOLNOTECShowerMode _mode;
+        private SOLNOTECShowerMode _lastMode;
 
         public CPLLCSDKDeviceShower(ICPLLCOwner owner, SOLNOTECShowerDevice device)
         {
@@ -326,11 +326,11 @@ namespace SOLNOTEC.SDK.Device
                 {
                     // Captured per iteration so each closure sends its own one-based preset
                     // number. Capturing i itself would give every button the final count.
-                    int id = i + 1;
+                    int preset = i + 1;
 
                     void presetAction()
                     {
-                        device.setPreset(id);
+                        device.setPreset(preset);
                     }
 
                     link(QuickButtons[i], presetAction);
@@ -497,13 +497,13 @@ namespace SOLNOTEC.SDK.Device
 
         private void updateEvents()
         {
-            onConsole?.Invoke($"MODES: Version: {cVersion}, Name: {device.Name}, Last: {mode}, Current: {device.mode}");
+            onConsole?.Invoke($"MODES: Version: {cVersion}, Name: {device.Name}, Last: {lastMode}, Current: {device.mode}");
 
             // An event fires only when the mode actually changes, so repeated updates in the same
             // mode do not re-trigger it.
-            if (device.mode == mode) return;
+            if (device.mode == lastMode) return;
 
-            mode = device.mode;
+            lastMode = device.mode;
 
             string id = modeID(device.mode);
 
@@ -542,7 +542,7 @@ namespace SOLNOTEC.SDK.Device
         {
             onConsole?.Invoke($"INITIALIZE: Version: {cVersion}, Name: {device.Name}, Home: {settings.hasHome}, Room: {settings.hasRoom}, Tile: {settings.hasTileOnly}, Pin: {settings.hasPin}");
 
-            string ons =       UIX.uiButtonGroupBegin(18) + on.createUI(21) + off.createUI(21) + UIX.uiButtonGroupEnd(18);
+            string onOffButtons =       UIX.uiButtonGroupBegin(18) + on.createUI(21) + off.createUI(21) + UIX.uiButtonGroupEnd(18);
 
             string presets = String.Empty;
 
@@ -553,7 +553,7 @@ namespace SOLNOTEC.SDK.Device
                 presets += UIX.uiButtonGroupBegin(18) + String.Concat(QuickButtons.GetRange(i, Math.Min(2, QuickButtons.Count - i)).ConvertAll(b => b.createUI(21))) + UIX.uiButtonGroupEnd(18);
             }
 
-            return UIX.uiHeader(settings.hasHome, settings.hasRoom, false, settings.hasTileOnly, settings.hasPin) + UIX.uiPageBegin(cPageName, true) + pinCode?.createUI(15) + UIX.uiControlGroupBegin(cControlGroupName, 12) + gauge.createUI(15) + display.createUI(15) + ons + slider.createUI(15) + presets + UIX.uiControlGroupEnd(12) + UIX.uiPageEnd() + UIX.uiFooter(String.Empty);
+            return UIX.uiHeader(settings.hasHome, settings.hasRoom, false, settings.hasTileOnly, settings.hasPin) + UIX.uiPageBegin(cPageName, true) + pinCode?.createUI(15) + UIX.uiControlGroupBegin(cControlGroupName, 12) + gauge.createUI(15) + display.createUI(15) + onOffButtons + slider.createUI(15) + presets + UIX.uiControlGroupEnd(12) + UIX.uiPageEnd() + UIX.uiFooter(String.Empty);
         }
 
         private string disableText()
@@ -563,10 +563,10 @@ namespace SOLNOTEC.SDK.Device
             return UIX.uiHeader(settings.hasHome, settings.hasRoom) + UIX.uiPageBegin(cPageName, true) + UIX.uiPageEnd() + UIX.uiFooter(String.Empty);
         }
 
-        private void updateText(bool assigned)
+        private void updateText(bool enabled)
         {
             // Shows "Unassigned" instead of the mode when the enable switch is off.
-            string title = assigned ? activeText() : "Unassigned";
+            string title = enabled ? activeText() : "Unassigned";
 
             string icon = device.isRunning ? settings.iconClose : settings.iconOpen;
 
@@ -640,13 +640,13 @@ namespace SOLNOTEC.SDK.Device
 
             double target = Math.Round(convertTemperature(device.targetTemp.value), 1);
 
-            string state = device.isRunning ? $"{current}{temperatureUnits()} > {target}{temperatureUnits()}" : $"{target}{temperatureUnits()}";
+            string temperatureText = device.isRunning ? $"{current}{temperatureUnits()} > {target}{temperatureUnits()}" : $"{target}{temperatureUnits()}";
             
             // Remaining seconds are shown as minutes:seconds, e.g. 125 shows as "2:05". The time
             // is shown only while running with a timer and more than zero seconds left.
             string time = device.hasTimer && device.isRunning && device.timeRemaining > 0 ? $"{device.timeRemaining / 60}:{device.timeRemaining % 60:00}" : String.Empty;
             
-            display.setText(modeText(), state, device.activeName, time);
+            display.setText(modeText(), temperatureText, device.activeName, time);
 
             // The rounded current temperature is clamped to the gauge range, so a cold reading
             // such as 3 shows as the minimum rather than going off the scale.
@@ -719,10 +719,10 @@ namespace SOLNOTEC.SDK.Device
             }
         }
 
-        private void enableDisableValueChanged(bool b)
+        private void enableDisableValueChanged(bool enabled)
         {
-            onConsole?.Invoke($"UIENABLE: Version: {cVersion}, Name: {device.Name}, Enable: {b}");
-            enableDisableUI(b);
+            onConsole?.Invoke($"UIENABLE: Version: {cVersion}, Name: {device.Name}, Enable: {enabled}");
+            enableDisableUI(enabled);
         }
 
         private void PinLocked()

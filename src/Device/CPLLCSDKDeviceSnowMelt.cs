@@ -76,7 +76,7 @@ namespace SOLNOTEC.SDK.Device
 		/// Buttons get a null attribute key and noAttributes, so they add nothing to the
 		/// configuration attributes.
 		/// </summary>
-		internal CPLLCSDKExtensionUIButton createButton(int index, string title, string icon) => new CPLLCSDKExtensionUIButton(_owner, (string)null, index, new CPLLCSDKUIXButton { text = title, uiText = title, icon = icon, active = true, hasAction = true, noAttributes = true });
+		internal CPLLCSDKExtensionUIButton createButton(int id, string title, string icon) => new CPLLCSDKExtensionUIButton(_owner, null, id, new CPLLCSDKUIXButton { text = title, uiText = title, icon = icon, active = true, hasAction = true, noAttributes = true });
 
 		string temperatureUnit() => _device.useFahrenheit ? "F" : "C";
 
@@ -199,7 +199,7 @@ namespace SOLNOTEC.SDK.Device
             if (!_device.hasMeltGroup) return;
             var value = (int)_owner.Configuration.getLong(ioMeltGroup);
             var meltGroup = _device.meltGroup;
-            onConsole?.Invoke(string.Format("{0}.RetrieveAttributes() - {1} - meltGroup={2}, value={3}", "CPLLCSDKDevice", _device.Name, (object)value, (object)meltGroup.value));
+            onConsole?.Invoke(string.Format("{0}.RetrieveAttributes() - {1} - meltGroup={2}, value={3}", "CPLLCSDKDevice", _device.Name, value, meltGroup.value));
             // Out-of-range stored values fall back to the device's current group. With min 1, max
             // 8 and value 3, a stored 12 is replaced by 3.
             if (value < meltGroup.min || value > meltGroup.max)
@@ -255,8 +255,8 @@ namespace SOLNOTEC.SDK.Device
                 // The melt events are removed before being created again, so calling this more
                 // than once leaves no duplicate event, and with events turned off they stay
                 // removed.
-                SOLNOTECEvent.Remove(_owner, "ceMeltStarted");
-                SOLNOTECEvent.Remove(_owner, "ceMeltStopped");
+                SOLNOTECEvent.Remove(_owner, ceStarted);
+                SOLNOTECEvent.Remove(_owner, ceStopped);
                 _meltEvent = null;
                 if (!_settings.hasEvents) return;
                 if (_device.hasStartStop)
@@ -278,10 +278,10 @@ namespace SOLNOTEC.SDK.Device
             update();
         }
 
-        void enableDisableValueChanged(bool b)
+        void enableDisableValueChanged(bool enabled)
         {
-            onConsole?.Invoke($"{"CPLLCSDKDevice"}.EnableDisableValueChanged() - {_device.Name} - {b}");
-            enableDisableUI(b);
+            onConsole?.Invoke($"{"CPLLCSDKDevice"}.EnableDisableValueChanged() - {_device.Name} - {enabled}");
+            enableDisableUI(enabled);
         }
 
         void pinLockedResponse()
@@ -340,20 +340,20 @@ namespace SOLNOTEC.SDK.Device
             CPLLCSDKUIX.uiFooter(string.Empty);
         }
 
-        void updateModeDisplay(bool b)
+        void updateModeDisplay(bool enabled)
         {
             // When disabled, the mode display shows the literal "navMeltSnow" instead of the mode
             // text.
-            var navMeltSnow = b ? mainModeDisplay() : "navMeltSnow";
+            var modeText = enabled ? mainModeDisplay() : "navMeltSnow";
             // The close icon marks melting and the open icon marks anything else.
             var icon = _device.isMelting ? _settings.iconClose : _settings.iconOpen;
-            onConsole?.Invoke("CPLLCSDKDevice() - " + _device.Name + " - uiMainModeDisplay=" + navMeltSnow + ", uiIcon=" + icon);
+            onConsole?.Invoke("CPLLCSDKDevice() - " + _device.Name + " - uiMainModeDisplay=" + modeText + ", uiIcon=" + icon);
             using (_owner.Base.PropertyChangeTracker.StartBatchedUpdate(false))
             {
                 ((SOLNOTECProperty<string>)_owner.Properties["uiIcon"]).Value = icon;
                 ((SOLNOTECProperty<string>)_owner.Properties["uiTitle"]).Value = _settings.uiTitle;
-                ((SOLNOTECProperty<string>)_owner.Properties["uiMainModeDisplay"]).Value = navMeltSnow;
-                ((SOLNOTECProperty<string>)_owner.Properties["uiModeMenuDisplay"]).Value = navMeltSnow;
+                ((SOLNOTECProperty<string>)_owner.Properties["uiMainModeDisplay"]).Value = modeText;
+                ((SOLNOTECProperty<string>)_owner.Properties["uiModeMenuDisplay"]).Value = modeText;
             }
         }
 
@@ -362,25 +362,25 @@ namespace SOLNOTEC.SDK.Device
             // Unavailability is checked before the mode, so a device that is not available always
             // shows "SYSTEM UNAVAILABLE" whatever its mode.
             if (!_device.isAvailable) return "SYSTEM UNAVAILABLE";
-            string modeDisplay;
+            string text;
             // A mode missing from the table shows as empty text rather than throwing.
-            if (!_modeDisplays.TryGetValue(_device.mode, out modeDisplay)) return string.Empty;
-            return modeDisplay;
+            if (!_modeDisplays.TryGetValue(_device.mode, out text)) return string.Empty;
+            return text;
         }
 
         string mainModeDisplay()
         {
-            string mainModeDisplay = modeDisplay();
+            string text = modeDisplay();
             if (!_device.isAvailable || !_device.hasSlabTemp)
-                return mainModeDisplay;
+                return text;
             // Example: idle with a slab at 40 in Fahrenheit gives "SYSTEM IDLE - 40&deg;F"; &deg;
             // is the HTML degree entity.
-            return string.Format("{0} - {1}&deg;{2}", (object)mainModeDisplay, (object)_device.slabTemp, (object)temperatureUnit());
+            return string.Format("{0} - {1}&deg;{2}", text, _device.slabTemp, temperatureUnit());
         }
 
         public void update()
         {
-            onConsole?.Invoke(string.Format("{0}.Update() - {1} - Status={2}, runningTemp={3}, outdoorTemp={4}", "CPLLCSDKDevice", (object)_device.Name, (object)_device.mode, (object)_device.slabTemp, (object)_device.outdoorTemp));
+            onConsole?.Invoke(string.Format("{0}.Update() - {1} - Status={2}, runningTemp={3}, outdoorTemp={4}", "CPLLCSDKDevice", _device.Name, _device.mode, _device.slabTemp, _device.outdoorTemp));
             // Nothing is pushed while the owner has an error, is initializing or is unlicensed.
             if (_owner.Base._hasError || _owner.initializing || !_owner.isLicensed)
                 return;
