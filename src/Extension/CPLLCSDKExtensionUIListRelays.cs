@@ -414,7 +414,7 @@ namespace SOLNOTEC.SDK.Extension
 			return hasTimer || hasSubItems;
 		}
 
-		private string pageTitle(int index)
+		private string prPageTitle(int index)
 		{
 			return string.Format(ab.fr(-1208996135), Prefix, getId(), index + 1);
 		}
@@ -649,9 +649,9 @@ namespace SOLNOTEC.SDK.Extension
 		    return named.Count(isOnAndAvailable);
 		}
 
-		public bool setSubItems(int index, IList<string> names)
+		public bool setSubItems(int index, IList<string> subItemNames)
 		{
-			onConsole?.Invoke(string.Format(ab.fr(-1208996038), Id, getType(), index, names?.Count));
+			onConsole?.Invoke(string.Format(ab.fr(-1208996038), Id, getType(), index, subItemNames?.Count));
 
 			if (!hasSubItems ||index < 0 || index >= getSlotCount())
 			{
@@ -661,7 +661,7 @@ namespace SOLNOTEC.SDK.Extension
 			// The sub-item count is capped at both SubMax and cLimit; with SubMax 30, 40 names
 			// keep the first 30.
 			int limit = Math.Max(0, Math.Min(SubMax, cLimit));
-			List<string> subNames = (names ?? new List<string>()).Take(limit).
+			List<string> subNames = (subItemNames ?? new List<string>()).Take(limit).
 			                 Select(s => s.Trim()).
 			                 ToList();
 
@@ -1058,7 +1058,7 @@ namespace SOLNOTEC.SDK.Extension
 			{
 				for (int i = 0; i < getSlotCount(); ++i)
 				{
-					addProperty<string>(pageTitle(i));
+					addProperty<string>(prPageTitle(i));
 					addProperty<string>(CPLLCSDKUIX.uiPageSubTitle(uiPage(i)));
 				}
 			}
@@ -1295,11 +1295,11 @@ namespace SOLNOTEC.SDK.Extension
 			}
 		}
 
-		private string eventName(int index, string suffix)
+		private string eventLabel(int index, string suffix)
 		{
-			string name = names[index] + ab.fr(-1208961540) + suffix;
-			// eventItem on getSettings() chooses whether the event name also carries the item name.
-			return getSettings() != null && getSettings().eventItem ? CPLLCSDKExtensionUIBase.friendlyName(Item, name) : name;
+			string label = names[index] + ab.fr(-1208961540) + suffix;
+			// eventItem on getSettings() chooses whether the event label also carries the item name.
+			return getSettings() != null && getSettings().eventItem ? CPLLCSDKExtensionUIBase.friendlyName(Item, label) : label;
 		}
 
 		public override void establishEvents()
@@ -1315,8 +1315,8 @@ namespace SOLNOTEC.SDK.Extension
 
 				if (isNamed(i))
 				{
-					addEvent(eventOnName(i), eventName(i, EventOn));
-					addEvent(eventOffName(i), eventName(i, EventOff));
+					addEvent(eventOnName(i), eventLabel(i, EventOn));
+					addEvent(eventOffName(i), eventLabel(i, EventOff));
 				}
 			}
 		}
@@ -1361,7 +1361,7 @@ namespace SOLNOTEC.SDK.Extension
 			// Pages exist for named slots only and are found by slot index through uiPage.
 			foreach (int index in named)
 			{
-				pages += CPLLCSDKUIX.uiPageBegin(uiPage(index), ab.fr(-1208949204) + pageTitle(index) + ab.fr(-1208949212));
+				pages += CPLLCSDKUIX.uiPageBegin(uiPage(index), ab.fr(-1208949204) + prPageTitle(index) + ab.fr(-1208949212));
 
 				if (hasTimer)
 				{
@@ -1411,7 +1411,7 @@ namespace SOLNOTEC.SDK.Extension
 						initializeSubUI(index);
 					}
 
-					setProperty(pageTitle(index), names[index]);
+					setProperty(prPageTitle(index), names[index]);
 					updatePage(index);
 				}
 			}
