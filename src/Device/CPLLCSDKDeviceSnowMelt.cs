@@ -103,12 +103,12 @@ namespace SOLNOTEC.SDK.Device
 		{
 			try
 			{
-				onConsole?.Invoke($"{"CPLLCSDKDevice"}.Link() - {_device.Name} - Setting isTesting={_settings.isTesting}");
+				onConsole?.Invoke($"CPLLCSDKDevice.Link() - {_device.Name} - Setting isTesting={_settings.isTesting}");
 				if (_uiEnableDisable != null)
 				{
 					_uiEnableDisable.onConsole = _onConsole;
 					// Adds this device's handler to any already present rather than replacing it.
-					_uiEnableDisable.onException = _uiEnableDisable.onException + onException;
+					_uiEnableDisable.onException += onException;
 					_uiEnableDisable.onValueChanged += enableDisableValueChanged;
 				}
 				else
@@ -118,11 +118,11 @@ namespace SOLNOTEC.SDK.Device
 					enableDisableUI(true);
 				}
 				_uiScreen.onConsole = _onConsole;
-				_uiScreen.onException = _uiScreen.onException + onException;
+				_uiScreen.onException += onException;
 				_uiTextDisplay.onConsole = _onConsole;
-				_uiTextDisplay.onException = _uiTextDisplay.onException + onException;
+				_uiTextDisplay.onException += onException;
 				_uiPinCode.onConsole = _onConsole;
-				_uiPinCode.onException = _uiPinCode.onException + onException;
+				_uiPinCode.onException += onException;
 				// The PIN extension is linked before its lock events are subscribed and before the
 				// UI is first drawn.
 				_uiPinCode.Link(_settings.isTesting);
@@ -144,14 +144,14 @@ namespace SOLNOTEC.SDK.Device
 		private void linkButton(CPLLCSDKExtensionUIButton uiButton, Action action)
         {
             uiButton.onConsole = _onConsole;
-            uiButton.onException = uiButton.onException + onException;
+            uiButton.onException += onException;
             // The lambda calls whatever action was passed in at link time.
             uiButton.onButtonPressed = () => action();
         }
 
         public void licenseStateChanged(bool state)
         {
-            onConsole?.Invoke($"{"CPLLCSDKDevice"}.LicenseStateChanged() - {_device.Name} - INVOKED - to {state}");
+            onConsole?.Invoke($"CPLLCSDKDevice.LicenseStateChanged() - {_device.Name} - INVOKED - to {state}");
             ((SOLNOTECProperty<bool>)_owner.Properties["isLicensed"]).Value = state;
         }
 
@@ -159,7 +159,7 @@ namespace SOLNOTEC.SDK.Device
 		{
 			try
 			{
-				onConsole?.Invoke($"{"CPLLCSDKDevice"}.EstablishAttributes() - {_device.Name} - {_owner.isTesting}");
+				onConsole?.Invoke($"CPLLCSDKDevice.EstablishAttributes() - {_device.Name} - {_owner.isTesting}");
 				// Attributes added between beginExtension and endExtension are collected and
 				// applied together through func, so every add must stay between these two calls.
 				_owner.beginExtension(true, false);
@@ -231,7 +231,7 @@ namespace SOLNOTEC.SDK.Device
 
 		public void establishActions()
 		{
-			onConsole?.Invoke($"{"CPLLCSDKDevice"}.EstablishActions() - {_device.Name} - hasStartStop={_device.hasStartStop}");
+			onConsole?.Invoke($"CPLLCSDKDevice.EstablishActions() - {_device.Name} - hasStartStop={_device.hasStartStop}");
 			_uiEnableDisable?.establishActions();
 			_uiPinCode?.establishActions();
 			// Button actions are registered only when the device supports start/stop, which
@@ -280,7 +280,7 @@ namespace SOLNOTEC.SDK.Device
 
         void enableDisableValueChanged(bool enabled)
         {
-            onConsole?.Invoke($"{"CPLLCSDKDevice"}.EnableDisableValueChanged() - {_device.Name} - {enabled}");
+            onConsole?.Invoke($"CPLLCSDKDevice.EnableDisableValueChanged() - {_device.Name} - {enabled}");
             enableDisableUI(enabled);
         }
 
@@ -298,7 +298,7 @@ namespace SOLNOTEC.SDK.Device
 
         public void enableDisableUI(bool state)
         {
-            onConsole?.Invoke($"{"CPLLCSDKDevice"}.EnableDisableUI() - {_device.Name} - state={state}");
+            onConsole?.Invoke($"CPLLCSDKDevice.EnableDisableUI() - {_device.Name} - state={state}");
             string uiMainScreen = state ? openUIMainScreen() : disabledUIMainScreen();
             // An empty overlay string means enabled; when disabled, the overlay is bound to
             // isEnabled.
@@ -315,7 +315,7 @@ namespace SOLNOTEC.SDK.Device
 
         string openUIMainScreen()
         {
-            onConsole?.Invoke($"{"CPLLCSDKDevice"}.OpenUIMainScreen() - {_device.Name} - hasHome={_settings.hasHome}, hasRoom={_settings.hasRoom}, hasTileOnly={_settings.hasTileOnly}, hasPin={_settings.hasPin}, hasStartStop={_device.hasStartStop}");
+            onConsole?.Invoke($"CPLLCSDKDevice.OpenUIMainScreen() - {_device.Name} - hasHome={_settings.hasHome}, hasRoom={_settings.hasRoom}, hasTileOnly={_settings.hasTileOnly}, hasPin={_settings.hasPin}, hasStartStop={_device.hasStartStop}");
             // Button group and button widths are passed as 18 and 21; with no start/stop support
             // the group is left out entirely.
             var uiStartStopButton = !_device.hasStartStop ? string.Empty :
